@@ -16,8 +16,7 @@ using Consolidator.ViewModels;
 using Consolidator.Framework;
 using Consolidator.Core;
 using Consolidator.Views;
-using Consolidator.Core.SystemBuild;
-using Consolidator.Core.Systems;
+using static Consolidator.Core.SystemBuild;
 
 namespace Consolidator
 {

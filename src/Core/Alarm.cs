@@ -10,7 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Consolidator.Configuration;
+using static Consolidator.Core.Configuration;
 using Consolidator.ViewModels;
 using System.Windows.Media.Animation;
 

@@ -4,7 +4,7 @@
  * is in byte 18, the bypass time is a 16-bit value at byte 20, the break-below flag is at byte 22,
  * and its threshold is a 32-bit float at byte 24. Bytes 19 and 23 stay zero.
  */
-using Consolidator.Configuration;
+using static Consolidator.Core.Configuration;
 using System;
 
 namespace Consolidator.Core

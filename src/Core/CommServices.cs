@@ -15,6 +15,8 @@ using UsbLibrary;
 
 namespace Consolidator.Core
 {
+    public enum HardwareStatus { Disconnected, Connected, Busy, Reading, Writing }
+
     public class CommServices
     {
         public DeviceManager HidDeviceManager { get; set; }

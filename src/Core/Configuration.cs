@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 
@@ -490,13 +491,19 @@ namespace Consolidator.Core
 		}
 		
 
+		/// <summary>The data types a Modbus register can hold, in Modbus.data_types order.</summary>
+		public ObservableCollection<Modbus.ModbusDataType> GetModbusDataTypes()
+		{
+			return new ObservableCollection<Modbus.ModbusDataType>(Enum.GetValues<Modbus.ModbusDataType>().Where(t => t != Modbus.ModbusDataType.UNKNOWN));
+		}
+
 		/// <summary>
 		/// Picks the label for one Units value. When the CUSTOM bit is set, the low seven bits
 		/// index the custom unit table, so a pick whose low bits are 5 shows custom unit 5's tag,
 		/// or Unknown if that entry is missing. Otherwise the built-in tables give the text, with
 		/// per-unit wording when is_per_unit is true.
 		/// </summary>
-		public string GetUnitString(Units units, bool is_per_unit)
+		public string GetUnitString(Units units, bool is_per_unit = false)
 		{
 			string tag = "";
 			if ((units.pick & (int)Units.Pick_Masks.CUSTOM) != 0)

@@ -523,7 +523,7 @@ namespace Consolidator.Core
                 SystemBuild.Card.Type my_type = my_build_before_config.GetSlotCard(i).MyType;
                 SystemBuild.Card.Type device_type = device_build.GetSlotCard(i).MyType;
 
-                if (my_type != SystemBuild.Card.Type.None)
+                if (my_type != SystemBuild.Card.Type.Empty)
                 {
                     if (my_type != device_type)
                     {

@@ -11,6 +11,12 @@ using System.Text;
 
 namespace Consolidator.Core
 {
+    public static class Config
+    {
+        /// <summary>Byte offsets in the general-settings block.</summary>
+        public enum Gen { screen_count = 59 }
+    }
+
     public class GeneralSettings
     {
         /// <summary>

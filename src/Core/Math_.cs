@@ -12,6 +12,15 @@ using System.Collections.Generic;
 
 namespace Consolidator.Core
 {
+    /// <summary>The channel functions, numbered as newMathTable and stringTable below.</summary>
+    public enum Math
+    {
+        NONE, CONSTANT, KFACTOR, SCALE_FACTOR, SCALE_LINEAR_2PT, SCALE_LINEAR_MLTPT, SCALE_SQRT, SCALE_PROGEXP, RHORZTANK,
+        UNITS_CONVERSION, TARE, MAXIMUM, MINIMUM, BG_PERCENT, SUM, DIFF, ABS_DIFF, ABS, AVERAGE, WAVERAGE, MULTIPLY, DIVIDE,
+        GREATEST, LEAST, PCT_EFFICIENCY, DURATION, SAMPLER, ON_OFF_CONTROL, RELAY_CYCLE_COUNT, RELAY_RUNTIME,
+        MODBUS_INPUT_SECONDS, MODBUS_OUTPUT_SECONDS, SELECT, SCHEDULE, RATE_OF_CHANGE, WINDOW, IIR, CUTOFF, LIMITS
+    }
+
     /// <summary>
     /// Common base of all function settings; a Math_ reference can hold any of the classes below,
     /// and Type tells which one it is.

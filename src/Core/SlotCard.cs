@@ -7,7 +7,7 @@
  */
 using System;
 using System.Linq;
-using SystemBuild;
+using static Consolidator.Core.SystemBuild;
 
 namespace Consolidator.Core
 {

@@ -3,7 +3,7 @@
  * A Configuration resolves the reference to text, decimal places and units.
  */
 using System;
-using SystemBuild;
+using static Consolidator.Core.SystemBuild;
 
 namespace Consolidator.Core
 {
@@ -79,14 +79,14 @@ namespace Consolidator.Core
 
         public Units GetUnits(Configuration cfg)
         {
-            Item item = cfg.GetSourceItem(this);
+            var item = cfg.GetSourceItem(this);
             // Returns null when the configuration has no item for this reference.
             return (item == null) ? null : item.units;
         }
 
         public Units GetPerUnits(Configuration cfg)
         {
-            Item item = cfg.GetSourceItem(this);
+            var item = cfg.GetSourceItem(this);
             return (item == null) ? null : item.per_units;
         }
     }

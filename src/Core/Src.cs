@@ -6,6 +6,9 @@ using System;
 
 namespace Consolidator.Core
 {
+    /// <summary>The kinds of item a value can come from; the tables below are indexed by it.</summary>
+    public enum Source { None, AnalogIn, PulseIn, DigitalIn, ModbusIn, Channel, Total, Timer, Alarm, AnalogOut, RelayOut, DigitalOut, ModbusOut, DateTime }
+
     public class Src
     {
 

@@ -10,7 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Consolidator.Core.Configuration;
+using static Consolidator.Core.Configuration;
 
 
 namespace Consolidator.Core {
@@ -19,6 +19,7 @@ namespace Consolidator.Core {
         public const int SlotCount       = 7;
         public const int DigitalInCount  = 5;
         public const int DigitalOutCount = 4;
+        public enum Slot { Count = SlotCount }
 
 
         // LISTS //

@@ -7,7 +7,7 @@
  */
 using System;
 using System.Text;
-using Consolidator.Core.Configuration;
+using static Consolidator.Core.Configuration;
 
 
 namespace Consolidator.Core {

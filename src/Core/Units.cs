@@ -10,6 +10,8 @@ using System.Text;
 
 namespace Consolidator.Core {
     public class Units {
+        /// <summary>A pick with this bit set is 128 + the index of a custom unit.</summary>
+        public enum Pick_Masks { CUSTOM = 0x80 }
         public enum Type {
             NONE, 
             TIME,    DISTANCE, VOLUME, PRESSURE, WEIGHT,

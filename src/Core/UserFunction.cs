@@ -174,6 +174,15 @@ namespace Consolidator.Core
             UNKNOWN
         }
 
+        /// <summary>The default key functions of a new screen, as the actions they run.</summary>
+        public enum Function
+        {
+            Release_Horn = Func.HORN_SILENCE,
+            Release_Alarm = Func.ALARM_ACK,
+            Release_All = Func.ALARM_RESET,
+            Shortcut = Func.SCREEN_SCAN
+        }
+
         /// <summary>
         /// Number of func_info rows, equal to the value of Func.UNKNOWN (86). Loops over all
         /// actions stop here, so UNKNOWN is never tested or labelled by them.
@@ -1149,8 +1158,8 @@ namespace Consolidator.Core
 
             Alarm alarm = cfg.GetAlarm(n);
 
-            // Only SETPOINT and MULTISOURCE alarms are considered.
-            if (alarm != null && (alarm.alarm_type == Alarm.Type.SETPOINT || alarm.alarm_type == Alarm.Type.MULTISOURCE))
+            // Only SINGLE and MULTISOURCE alarms are considered.
+            if (alarm != null && (alarm.alarm_type == Alarm.Type.SINGLE || alarm.alarm_type == Alarm.Type.MULTISOURCE))
             {
                 // The units of the first source decide: if they are LOGIC, the alarm is excluded.
                 // This reads sources[0], so qualifying alarms are expected to have at least one

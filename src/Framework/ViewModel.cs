@@ -51,4 +51,7 @@ namespace Consolidator.Framework
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
+
+    /// <summary>Marks a row view model that a list can hold as its selected item.</summary>
+    public interface IBoxerSelectedItem { }
 }

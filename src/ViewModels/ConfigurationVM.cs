@@ -9,7 +9,7 @@
  * re-raises IsOverview and IsNewCmdOverview, so bindings on them follow the selection.
  */
 using Consolidator.Core;
-using Consolidator.Core.SystemBuild;
+using static Consolidator.Core.SystemBuild;
 using Consolidator.Framework;
 using Consolidator.ViewModels.Alarms;
 using Consolidator.ViewModels.Channels;
@@ -541,7 +541,7 @@ namespace Consolidator.ViewModels
         /// expanded before the new page is selected. Matching uses the Index property of
         /// ModbusInputSettingsVM.
         /// </summary>
-        public void OnNewModbusIn(ModbusIn newMBin, int index, bool fromOverview)
+        public void OnNewModbusIn(ModbusIn newMBin, int index, bool fromOverview = false)
         {
             // First I need to replace the Modbus input.
             _config.SetModbusIn(newMBin, index);
@@ -574,7 +574,7 @@ namespace Consolidator.ViewModels
         /// Same as OnDeleteTotal one level down. From the overview only SelectedPage changes, and
         /// the group's IsSelected and IsExpanded flags keep their values.
         /// </summary>
-        public void OnDeleteModbusIn(int index, int nextUIndex, bool fromOverview)
+        public void OnDeleteModbusIn(int index, int nextUIndex, bool fromOverview = false)
         {
             _config.DeleteModbusIn(index);
 

@@ -4,7 +4,7 @@
  * Configuration, returning null when the user cancels or the load fails.
  */
 using Consolidator.Core;
-using Consolidator.Core.SystemBuild;
+using static Consolidator.Core.SystemBuild;
 using Consolidator.Framework;
 using Consolidator.Properties;
 using Consolidator.ViewModels;

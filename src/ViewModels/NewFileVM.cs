@@ -5,7 +5,7 @@
  * pairs each card type with its display label, and UseDefaults is a plain flag for the caller.
  */
 using Consolidator.Core;
-using Consolidator.Core.SystemBuild;
+using static Consolidator.Core.SystemBuild;
 using Consolidator.Framework;
 using Consolidator.ViewModels;
 using System;

@@ -65,7 +65,7 @@ namespace Consolidator.ViewModels
             }
         }                
 
-        public SourceSelectionDialogVM(Configuration myConfig, Source[] sources, string[] alt_list, SourceID source_initial, Units.Type[] units, Units.Type[] per_units, SourceID[] filter)
+        public SourceSelectionDialogVM(Configuration myConfig, Source[] sources, string[] sources_in, SourceID source_initial, Units.Type[] units = null, Units.Type[] per_units = null, SourceID[] not_allowed_srcs = null)
         {
             this.myConfig = myConfig;
             // A null sources array means all sources from Src.Sources().
@@ -74,11 +74,11 @@ namespace Consolidator.ViewModels
                 sources = Src.Sources();
             }
             this.sources = sources;
-            this.alt_list = alt_list;
+            this.alt_list = sources_in;
             this.source_initial = source_initial;
             this.units = units;
             this.per_units = per_units;
-            this.filter = filter;
+            this.filter = not_allowed_srcs;
             sourceID = new SourceID(source_initial);
             // BuildLeftList already selects row 0 and builds its right list; the selection below
             // then rebuilds the right list for the initial source's kind.

@@ -26,8 +26,6 @@ namespace Consolidator.Views
         {
             InitializeComponent();
 
-            DataContext = this;
-
             TitleStr = title;
             LabelStr = label;
             AllowNegative = allowNegative;
@@ -36,6 +34,9 @@ namespace Consolidator.Views
             // Without allowNegative the lower limit is 0; with it, the limit is Double.MinValue,
             // the most negative finite double, which in effect allows any value.
             Minimum = allowNegative ? Double.MinValue : 0;
+
+            // Assigned last, because the properties above raise no change notification.
+            DataContext = this;
         }
 
         public void OK_Click(object sender, RoutedEventArgs e)

@@ -14,7 +14,6 @@ using System.Linq;
 using Consolidator.Core;
 using Consolidator.Framework;
 using System.Windows.Input;
-using Consolidator.Core.Hardware;
 using Consolidator.Views;
 using Consolidator.Views.Alarms;
 

@@ -5,7 +5,7 @@
  * allowed, and it hands new alarms back through OnNewAlarm. RefreshChildren must run again after
  * alarms change, so that the child list and the New button follow.
  */
-using Consolidator.Configuration;
+using static Consolidator.Core.Configuration;
 using Consolidator.Core;
 using Consolidator.Framework;
 using Consolidator.Views.Alarms;

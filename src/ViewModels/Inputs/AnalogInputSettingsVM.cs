@@ -88,7 +88,7 @@ namespace Consolidator.ViewModels.Inputs
             set
             {
                 if (value == ((decimal)_mAInput.filter_bypass_dsec / 10)) return;
-                _mAInput.filter_bypass_dsec = (uint)(Math.Clamp(value * 10, 0, 999));
+                _mAInput.filter_bypass_dsec = (uint)(System.Math.Clamp(value * 10, 0, 999));
                 OnPropertyChanged(nameof(FilterBypass));
             }
         }
@@ -102,7 +102,7 @@ namespace Consolidator.ViewModels.Inputs
             get => (decimal)_mAInput.break_below;
             set 
             {
-                _mAInput.break_below = (float)(Math.Truncate(Math.Clamp(value * 1000, 0, 99999)) / 1000);
+                _mAInput.break_below = (float)(System.Math.Truncate(System.Math.Clamp(value * 1000, 0, 99999)) / 1000);
                 OnPropertyChanged(nameof(BreakBelowCurrent));
             }
         }

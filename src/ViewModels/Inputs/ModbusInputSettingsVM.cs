@@ -10,7 +10,7 @@
 using Consolidator.Core;
 using Consolidator.Framework;
 using Consolidator.ViewModels.Outputs;
-using Consolidator.ViewModels.Settings;
+using static Consolidator.Core.Modbus;
 using Consolidator.Views;
 using Consolidator.Views.Outputs;
 using System;

@@ -105,7 +105,7 @@ namespace Consolidator.ViewModels.Inputs
                 // Clamped to 1..99; if the new low meets or passes the high gate, the high gate is
                 // pushed to low plus one. Example: setting 150 while high is 50 stores low 99 and
                 // high 100.
-                _pulseInput.low_gate = (uint)Math.Clamp(value, 1, 99);
+                _pulseInput.low_gate = (uint)System.Math.Clamp(value, 1, 99);
 
                 if (_pulseInput.low_gate >= _pulseInput.high_gate)
                 {
@@ -126,7 +126,7 @@ namespace Consolidator.ViewModels.Inputs
                 // Clamped to 2..9999; if the new high falls to or below the low gate, the low gate
                 // is pulled down to high minus one. Example: setting 0 while low is 40 stores high
                 // 2 and low 1.
-                _pulseInput.high_gate = (uint)Math.Clamp(value, 2, 9999);
+                _pulseInput.high_gate = (uint)System.Math.Clamp(value, 2, 9999);
 
                 if (_pulseInput.high_gate <= _pulseInput.low_gate)
                 {

@@ -125,7 +125,7 @@ namespace Consolidator.ViewModels.Outputs
             get => _mAOutput.scale_in[0];
             set
             {
-                Math.Round(value, 3, MidpointRounding.ToEven);
+                System.Math.Round(value, 3, MidpointRounding.ToEven);
 
                 _mAOutput.scale_in[0] = value;
                 OnPropertyChanged(nameof(ScaleIn_1));

@@ -19,6 +19,9 @@ using Consolidator.Views.Systems;
 
 namespace Consolidator.ViewModels.Systems
 {
+    /// <summary>The colour a NewColorDialog command parameter names.</summary>
+    public enum ColorChoice { TextColor = 1, BackgroundColor, BargraphColor, AlarmTextColor, AlarmBackgroundColor, AlarmBargraphColor }
+
     public class AlarmColorSettingsVM : NavPageView
     {
         /// <summary>

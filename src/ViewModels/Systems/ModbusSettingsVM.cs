@@ -172,7 +172,7 @@ namespace Consolidator.ViewModels.Systems
                 // negative value stores 0. The equality check above uses the unclamped input, so
                 // writing 150 while 99 is already stored still writes 99 and raises a
                 // notification.
-                _generalSettings.tx_delay_ms = (uint)Math.Clamp(value, 0, 99);
+                _generalSettings.tx_delay_ms = (uint)System.Math.Clamp(value, 0, 99);
                 base.OnPropertyChanged("TxDelay");
             }
         }

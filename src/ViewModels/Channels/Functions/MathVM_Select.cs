@@ -104,12 +104,12 @@ namespace Consolidator.ViewModels.Channels.Functions
 
     public bool IsInputSet
     {
-      get => _channel.input_source.SOURCE != Source.Undef;
+      get => _channel.input_source.SOURCE != Source.None;
     }
 
     public bool IsASet
     {
-      get => _math.A.SOURCE != Source.Undef;
+      get => _math.A.SOURCE != Source.None;
     }
 
     /// <summary>

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Consolidator.Core;
+using Consolidator.ViewModels;
+using Consolidator.ViewModels.Inputs;
+using Consolidator.ViewModels.Outputs;
+using Xunit;
+using static Consolidator.Core.SystemBuild;
+
+namespace Consolidator.Tests
+{
+    public class ConfigurationTests
+    {
+        static readonly List<Card.Type> Cards = new List<Card.Type>
+        {
+            Card.Type.PulseIn, Card.Type.AnalogIn, Card.Type.AnalogOut, Card.Type.RelayOut,
+            Card.Type.Empty, Card.Type.Empty, Card.Type.Empty
+        };
+
+        [Fact]
+        public void NewConfigurationHasTheCardsAndTheirPages()
+        {
+            var vm = new ConfigurationVM(Cards, false);
+
+            SystemBuild build = vm.Config.GetSystemBuild();
+            for (int slot = 0; slot < SlotCount; slot++)
+                Assert.Equal(Cards[slot], build.GetSlotCard(slot).MyType);
+
+            var inputs = vm.Pages.Single(p => p.NavMenuName == "Inputs").ChildPages;
+            var outputs = vm.Pages.Single(p => p.NavMenuName == "Outputs").ChildPages;
+            Assert.Equal(4, inputs.OfType<PulseInputsOverviewVM>().Single().ChildPages.Count);
+            Assert.Equal(4, inputs.OfType<AnalogInputsOverviewVM>().Single().ChildPages.Count);
+            Assert.Equal(5, outputs.OfType<AnalogOutputsOverviewVM>().Single().ChildPages.Count);
+            Assert.Equal(5, outputs.OfType<RelayOutputsOverviewVM>().Single().ChildPages.Count);
+        }
+
+        [Fact]
+        public void SavedConfigurationOpensWithTheSameItems()
+        {
+            var config = new ConfigurationVM(Cards, true).Config;
+            config.SetChannel(new Channel(3) { tag = "Flow" }, 3);
+            config.SetTotal(new Total(1), 1);
+            string path = Path.GetTempFileName();
+
+            config.GetFileData().Save(path);
+            var opened = new Configuration(Configuration.FileData.Load(path));
+
+            Assert.Equal(Lines(config), Lines(opened));
+            Assert.Equal("Flow", opened.GetChannel(3).tag);
+            File.Delete(path);
+        }
+
+        static string[] Lines(Configuration config)
+        {
+            return config.GetFileData().itemList.Select(i => $"{i.Item1} {i.Item2} {System.Convert.ToHexString(i.Item3)}").ToArray();
+        }
+    }
+}
