@@ -910,12 +910,21 @@ namespace Consolidator.ViewModels
 
         void LoadDefaults()
         {
+            _config.MyColorSettings.LoadDefaults();
+            _config.MyAlarmColorSettings.LoadDefaults();
+            // The colour pages were built from the still empty settings in InitializeVVM, so they
+            // are rebuilt to show the defaults.
+            ColorSettings.RefreshList();
+            AlarmColorSettings.RefreshList();
         }
         #endregion
 
         #region TEST FUNCTIONS
         public void DebugLog()
         {
+            // One line per item of the configuration, in the form the file holds it.
+            foreach (var item in _config.GetFileData().itemList)
+                System.Diagnostics.Debug.WriteLine(Core.Configuration.FileData.itemString[(int)item.Item1] + " " + item.Item2 + " [" + Convert.ToHexString(item.Item3) + "]");
         }
         #endregion // TEST FUNCTIONS
 
