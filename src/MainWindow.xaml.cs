@@ -12,6 +12,7 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using Consolidator;
 using Consolidator.Core;
+using Consolidator.Framework;
 
 namespace Consolidator
 {
@@ -52,6 +53,32 @@ namespace Consolidator
             _appVM.CommServices.HidDeviceManager.ProcessWindowsMessage(hwnd, msg, wParam, lParam, ref handled);
 
             return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// Hands the page chosen in the tree to the configuration. Null (the tree emptied) and the
+        /// page already selected are ignored, so a selection that the view model made itself does
+        /// not run OnPageSelect twice.
+        /// </summary>
+        private void NavTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (e.NewValue is NavPageView page && page != _appVM.ConfigVM.SelectedPage)
+                _appVM.ConfigVM.SelectedPage = page;
+        }
+
+        /// <summary>
+        /// A page chosen in an overview's list is selected as the configuration's own handlers do
+        /// it: the group is expanded, then the page is selected and highlighted in the tree. Lists
+        /// of anything other than pages (the pages' own combo and list boxes) are ignored.
+        /// </summary>
+        private void ChildPages_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.AddedItems.Count == 1 && e.AddedItems[0] is NavPageView page && ((FrameworkElement)e.OriginalSource).DataContext is NavPageView group)
+            {
+                group.IsExpanded = true;
+                _appVM.ConfigVM.SelectedPage = page;
+                page.IsSelected = true;
+            }
         }
 
 
