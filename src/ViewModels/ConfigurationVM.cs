@@ -125,17 +125,19 @@ namespace Consolidator.ViewModels
         // Refreshes cards when the card setup changes.
         public void RefreshCards()
         {
-            // Only the analog, pulse and digital input groups rebuild their children here. The
-            // Modbus groups are not refreshed, and the output groups are only re-initialised below
-            // through OutputsOverview.InitializeDescendants.
+            // The card-based groups rebuild their children here: the analog, pulse and digital
+            // inputs, the analog outputs and the relays. The Modbus groups and the mainboard's
+            // digital outputs do not depend on the cards and are not refreshed.
             _analogInputOverview.RefreshChildren();
             _pulseInputOverview.RefreshChildren();
             _digitalInputOverview.RefreshChildren();
+            maOutputsOverview.RefreshChildren();
+            RelayOutputsOverview.RefreshChildren();
 
             OnPropertyChanged("Pages");
 
             // The model number is recomputed after the card change. InitializeDescendants runs
-            // after the refresh, so it reaches the newly built input children.
+            // after the refresh, so it reaches the newly built input and output children.
             _systemBuildSettings.UpdateModelNumber();
             InputsOverview.InitializeDescendants();
             OutputsOverview.InitializeDescendants();
