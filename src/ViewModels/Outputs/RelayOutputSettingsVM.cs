@@ -553,15 +553,27 @@ namespace Consolidator.ViewModels.Outputs
 
             if (analogOutItemDialog.DialogResult == true)
             {
-                relayOut.set_pt.Insert(index, analogOutItemDialog.SetPt);
-                relayOut.reset_pt.Insert(index, analogOutItemDialog.ResetPt);
-                Items.Insert(index, new ListItem(index, analogOutItemDialog.SetPt, analogOutItemDialog.ResetPt));
-
-                OnPropertyChanged(nameof(CanAddItem));
-                OnPropertyChanged(nameof(CanDeleteItem));
-                OnPropertyChanged(nameof(CanMoveUp));
-                OnPropertyChanged(nameof(CanMoveDown));
+                InsertItem(index, analogOutItemDialog.SetPt, analogOutItemDialog.ResetPt);
             }
+        }
+        /// <summary>
+        /// The part of AddNewItem after the dialog is accepted, kept apart from the dialog.
+        /// </summary>
+        public void InsertItem(int index, float setPt, float resetPt)
+        {
+            relayOut.set_pt.Insert(index, setPt);
+            relayOut.reset_pt.Insert(index, resetPt);
+            Items.Insert(index, new ListItem(index, setPt, resetPt));
+            // Every later row moves down one place, as DeleteItem moves them up.
+            for (int i = index + 1; i < Items.Count; i++)
+            {
+                Items[i].Index++;
+            }
+
+            OnPropertyChanged(nameof(CanAddItem));
+            OnPropertyChanged(nameof(CanDeleteItem));
+            OnPropertyChanged(nameof(CanMoveUp));
+            OnPropertyChanged(nameof(CanMoveDown));
         }
         private void DeleteItem()
         {
@@ -643,12 +655,19 @@ namespace Consolidator.ViewModels.Outputs
                 // Process data entered by user if dialog box is accepted
                 if (analogOutItemDialog.DialogResult == true)
                 {
-                    relayOut.set_pt[SelectedIndex] = analogOutItemDialog.SetPt;
-                    relayOut.reset_pt[SelectedIndex] = analogOutItemDialog.ResetPt;
-                    Items[SelectedIndex].SetPoint = analogOutItemDialog.SetPt;
-                    Items[SelectedIndex].ResetPoint = analogOutItemDialog.ResetPt;
+                    UpdateItem(analogOutItemDialog.SetPt, analogOutItemDialog.ResetPt);
                 }
             }
+        }
+        /// <summary>
+        /// The part of EditItem after the dialog is accepted: writes the pair at SelectedIndex.
+        /// </summary>
+        public void UpdateItem(float setPt, float resetPt)
+        {
+            relayOut.set_pt[SelectedIndex] = setPt;
+            relayOut.reset_pt[SelectedIndex] = resetPt;
+            Items[SelectedIndex].SetPoint = setPt;
+            Items[SelectedIndex].ResetPoint = resetPt;
         }
 
         public RelayOutputSettingsVM(ConfigurationVM cfgVM, RelayOut rOut, int ix)
