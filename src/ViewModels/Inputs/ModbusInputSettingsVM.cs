@@ -305,7 +305,7 @@ namespace Consolidator.ViewModels.Inputs
 
         public string DecimalStringFormat { get; set; }
 
-        public List<string> DefaultLogicOptions { get; set; } = new List<string>() { };
+        public ObservableCollection<string> DefaultLogicOptions { get; set; } = new ObservableCollection<string>() { };
 
         /// <summary>
         /// Caption-to-slot map for the slot picker, filled only by the new-input constructor; for
