@@ -148,6 +148,11 @@ namespace Consolidator.Tests
             Assert.Equal(new[] { 90f, 80f }, r.set_pt);
             Assert.Equal(new[] { 85f, 70f }, r.reset_pt);
             Assert.Equal(0, page.SelectedIndex);
+
+            // Adding stops at the eight pairs the block holds, and all of them read back.
+            while (page.CanAddItem)
+                page.InsertItem(page.Items.Count, 100, 95);
+            Assert.Equal(Enumerable.Repeat(95f, 6), Reopened().GetRelayOut(0).reset_pt.Skip(2));
         }
 
         [Fact]

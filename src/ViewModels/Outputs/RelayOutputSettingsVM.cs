@@ -456,11 +456,11 @@ namespace Consolidator.ViewModels.Outputs
 
         /// <summary>
         /// Moving needs two or more rows and a neighbour in that direction. Deleting always leaves
-        /// at least one pair, and adding is capped at 100 pairs.
+        /// at least one pair, and adding is capped at the eight pairs a relay's block holds.
         /// </summary>
         public bool CanMoveUp => SelectedIndex > 0 && Items.Count > 1;
         public bool CanMoveDown => SelectedIndex < (Items.Count - 1) && Items.Count > 1;
-        public bool CanAddItem => Items.Count < 100;
+        public bool CanAddItem => Items.Count < 8;
         public bool CanDeleteItem => Items.Count > 1 && SelectedIndex >= 0;
         public bool CanEditItem => SelectedIndex >= 0 && Items.Count > 0;
 
