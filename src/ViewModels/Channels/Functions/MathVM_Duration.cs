@@ -115,7 +115,8 @@ namespace Consolidator.ViewModels.Channels.Functions
         protected override void OnSourceUpdate()
         {
             base.OnSourceUpdate();
-            isLogic = _channel.input_source.GetUnits(_config).type == Units.Type.LOGIC;
+            // A channel with no input source yet has no units, so it is not a logic one.
+            isLogic = _channel.input_source.GetUnits(_config)?.type == Units.Type.LOGIC;
             OnPropertyChanged("isLogic");
             OnPropertyChanged("ConditionUnitsText");
         }

@@ -137,7 +137,7 @@ namespace Consolidator.ViewModels.Channels.Functions
 
       // The offered unit types come only from A.
       inu.Add(_math.A.GetUnits(_config).type);
-      inu.Add(_math.A.GetPerUnits(_config).type);
+      per.Add(_math.A.GetPerUnits(_config).type);
 
       var vm = new UnitSelectionDialogVM(_config, _channel.units, _channel.per_units, inu, per);
       var dialog = new UnitSelectionDialog(vm) { Owner = Application.Current.MainWindow };
