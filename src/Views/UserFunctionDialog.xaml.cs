@@ -17,7 +17,7 @@ namespace Consolidator.Views
         public UserFunctionDialog(Configuration cfg, UserFunction uf, bool isDigitalInput, bool supportsPressHoldRelease)
         {
             InitializeComponent();
-            vm = new UserFunctionDialogVM(cfg, uf, isDigitalInput);
+            vm = new UserFunctionDialogVM(cfg, uf, isDigitalInput, supportsPressHoldRelease);
             DataContext = vm;
         }
 
