@@ -90,6 +90,23 @@ namespace Consolidator.Tests
         }
 
         [Fact]
+        public void ChangingTheFunctionGivesItsEditorAndResetsSourceAndUnits()
+        {
+            var vm = new ConfigurationVM(Cards, false);
+            var page = AddChannel(vm, 0, Math.SCALE_FACTOR);
+            page.channel.input_source = new SourceID(Source.AnalogIn, 0x20);
+            page.channel.units = new Units(Units.Type.VOLUME, 2);
+            page.channel.per_units = new Units(Units.Type.TIME, 1);
+
+            page.ChangeFunction(Math.AVERAGE);
+
+            Assert.IsType<MathVM_Average>(page.MathFunctionVM);
+            Assert.IsType<Math_Average>(page.channel.MyMath);
+            Assert.Equal(Source.None, page.channel.input_source.SOURCE);
+            Assert.Equal((Units.Type.NONE, Units.Type.NONE), (page.channel.units.type, page.channel.per_units.type));
+        }
+
+        [Fact]
         public void MultiPointRowsStayInStepWithThePoints()
         {
             var vm = new ConfigurationVM(Cards, false);
@@ -112,6 +129,13 @@ namespace Consolidator.Tests
             Assert.Equal("150.0", editor.Items[0].OutputString);
             Assert.Equal(0, editor.SelectedIndex);
             Assert.False(editor.CanMoveUp);
+
+            // As AddNewItem and EditItem do after MultiPointItemDialog: a point after row 0, edited.
+            editor.InsertItem(0, 35, 175);
+            editor.UpdateItem(36, 180);
+            Assert.Equal(new List<double> { 30, 36, 4, 40 }, points.Input);
+            Assert.Equal(new List<double> { 150, 180, 0, 200 }, points.Output);
+            Assert.Equal(new[] { "1.", "2.", "3.", "4." }, editor.Items.Select(i => i.LabelIndex));
         }
 
         // Input B of a difference is offered with the units of input A and without the channel

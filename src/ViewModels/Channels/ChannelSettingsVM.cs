@@ -270,8 +270,15 @@ namespace Consolidator.ViewModels.Channels
             window.ShowDialog();
             if (window.DialogResult == true && channel.MyMath.Type != dialog.function)
             {
-                Core.Math selectedFunction = dialog.function;
+                ChangeFunction(dialog.function);
+            }
+        }
 
+        /// <summary>
+        /// The part of NewFunctionDialog after the dialog is accepted, kept apart from the dialog.
+        /// </summary>
+        public void ChangeFunction(Core.Math selectedFunction)
+        {
                 if (channel.MyMath.Type != selectedFunction)
                 {
                     // A fresh math object replaces the old one. The input source and units are
@@ -290,7 +297,6 @@ namespace Consolidator.ViewModels.Channels
                     //load new selected function settings page
                     FunctionChanged();
                 }
-            }
         }
 
         /// <summary>

@@ -319,17 +319,25 @@ namespace Consolidator.ViewModels.Channels.Functions
       // Items, and every later row's Index moves up by one so the labels stay consecutive.
       if(dialog.DialogResult == true)
       {
-        _math.Input.Insert(i + 1, dialog.Input);
-        _math.Output.Insert(i + 1, dialog.Output);
+        InsertItem(i, dialog.Input, dialog.Output);
+      }
+    }
 
-        Items.Insert(i + 1, new MultiPointItemVM(dialog.Input, dialog.Output, i + 1, DecimalDrivenStringFormat, EditItemCommand));
+    /// <summary>
+    /// The part of AddNewItem after the dialog is accepted: inserts the point after row i.
+    /// </summary>
+    public void InsertItem(int i, double input, double output)
+    {
+        _math.Input.Insert(i + 1, input);
+        _math.Output.Insert(i + 1, output);
+
+        Items.Insert(i + 1, new MultiPointItemVM(input, output, i + 1, DecimalDrivenStringFormat, EditItemCommand));
         SelectedIndex = i + 1;
 
         for(int k = i + 2; k < Items.Count; k ++) Items[k].Index ++;
 
         OnPropertyChanged("CanAddItem");
         OnPropertyChanged("CanDeleteItem");
-      }
     }
 
     /// <summary>
@@ -371,11 +379,19 @@ namespace Consolidator.ViewModels.Channels.Functions
 
       if(dialog.DialogResult == true)
       {
-        _math.Input[SelectedIndex] = dialog.Input;
-        _math.Output[SelectedIndex] = dialog.Output;
-        Items[SelectedIndex].Input = dialog.Input;
-        Items[SelectedIndex].Output = dialog.Output;
+        UpdateItem(dialog.Input, dialog.Output);
       }
+    }
+
+    /// <summary>
+    /// The part of EditItem after the dialog is accepted: writes the point at SelectedIndex.
+    /// </summary>
+    public void UpdateItem(double input, double output)
+    {
+        _math.Input[SelectedIndex] = input;
+        _math.Output[SelectedIndex] = output;
+        Items[SelectedIndex].Input = input;
+        Items[SelectedIndex].Output = output;
     }
 
     public bool CanMoveUp
