@@ -650,36 +650,44 @@ namespace Consolidator.ViewModels.Alarms
 
             dialog.ShowDialog();
             if (dialog.DialogResult == true)
+                InsertSource(vm.sourceID);
+        }
+
+        /// <summary>
+        /// The part of InsertSource after the picker: puts src just below the selection, or at the
+        /// end when nothing is selected.
+        /// </summary>
+        public void InsertSource(SourceID src)
+        {
+            int index = SelectedSourceIndex;
+            //  Insert after current selection
+            if (index < 0)
+                index = alarm.sources.Count;
+            else
+                ++index;
+
+            // With no real sources the list holds only the placeholder, selected at 0. The
+            // placeholder is cleared, and the new entry goes first instead of at 1.
+            if (alarm.sources.Count == 0)
             {
-                //  Insert after current selection
-                if (index < 0)
-                    index = alarm.sources.Count;
-                else
-                    ++index;
-
-                // With no real sources the list holds only the placeholder, selected at 0. The
-                // placeholder is cleared, and the new entry goes first instead of at 1.
-                if (alarm.sources.Count == 0)
-                {
-                    SourceList.Clear();
-                    index = 0;
-                }
-
-                alarm.sources.Insert(index, (vm.sourceID, false));
-                // The new row reads alarm.sources by index, so every later row moves down by one.
-                // Example: inserting after selection 1 of three entries puts the new one at 2, and
-                // the old row 2 becomes Index 3.
-                SourceList.Insert(index, new AlarmMultiSourceItem(cfg, alarm.sources, index));
-
-                for (int i = index + 1; i < SourceList.Count; i++)
-                    SourceList[i].Index++;
-
-                SelectedSourceIndex = index;
-                // Adding may reach the limit that CanAddSource checks, and it leaves the list
-                // non-empty.
-                OnPropertyChanged(nameof(CanAddSource));
-                OnPropertyChanged(nameof(IsListEnabled));
+                SourceList.Clear();
+                index = 0;
             }
+
+            alarm.sources.Insert(index, (src, false));
+            // The new row reads alarm.sources by index, so every later row moves down by one.
+            // Example: inserting after selection 1 of three entries puts the new one at 2, and
+            // the old row 2 becomes Index 3.
+            SourceList.Insert(index, new AlarmMultiSourceItem(cfg, alarm.sources, index));
+
+            for (int i = index + 1; i < SourceList.Count; i++)
+                SourceList[i].Index++;
+
+            SelectedSourceIndex = index;
+            // Adding may reach the limit that CanAddSource checks, and it leaves the list
+            // non-empty.
+            OnPropertyChanged(nameof(CanAddSource));
+            OnPropertyChanged(nameof(IsListEnabled));
         }
 
         /// <summary>
