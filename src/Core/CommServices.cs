@@ -104,7 +104,7 @@ namespace Consolidator.Core
             public bool SendCommand(byte[] data, int count, Response callback)
             {
                 timeoutTimer.Interval = timeout_ms;
-                timeoutTimer.Enabled = false;
+                timeoutTimer.Enabled = true;
                 // Only one command is outstanding at a time. A new call replaces any callback
                 // still waiting.
                 this.callback = callback;
