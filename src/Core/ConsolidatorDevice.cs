@@ -75,7 +75,8 @@ namespace Consolidator.Core
 
         /// <summary>
         /// Image of what the device holds. ConfigRead rebuilds it and each successful write updates
-        /// it. It is null until the first read, a case GetConfiguration checks for.
+        /// it. It is null until the first read and after a failed ReadConfiguration, a case
+        /// GetConfiguration checks for.
         /// </summary>
         private RawData data_in;
         /// <summary>
@@ -173,7 +174,8 @@ namespace Consolidator.Core
             /// </summary>
             public byte[][] modbus_in;      // 200 (0-199)
             /// <summary>
-            /// Each entry holds 40 bytes: the 42-byte reply minus two header bytes.
+            /// Each entry holds 32 bytes: the 42-byte reply minus two header bytes and the eight
+            /// padding bytes that the write leaves zero.
             /// </summary>
             public byte[][] modbus_out;     // 64 (0-63)
 
@@ -600,19 +602,22 @@ namespace Consolidator.Core
         }
 
         /// <summary>
-        /// Runs on the worker thread that Update starts after ReadConfiguration.
+        /// Runs on the worker thread that Update starts after ReadConfiguration. A failed read
+        /// leaves Failed for one poll and drops the partial image, so GetConfiguration then gives
+        /// its no-read result instead of building from missing blocks.
         /// </summary>
         private void task_ConfigRead()
         {
             try
             {
                 ConfigRead();
+                state = State.Idle;
             }
             catch
             {
+                data_in = null;
                 state = State.Failed;
             }
-            state = State.Idle;
             // Clearing the flag lets the next Update poll pick up the new state.
             state_Waiting = false;
         }
@@ -2311,7 +2316,8 @@ namespace Consolidator.Core
         }
 
         /// <summary>
-        /// Request [111, n]; a 42-byte reply yields 40 bytes from byte 2.
+        /// Request [111, n]; a 42-byte reply yields 32 bytes from byte 2, the size of a Modbus
+        /// output's block, so an unchanged output compares equal when written back.
         /// </summary>
         private void Command_Read_MbOutput(int n)
         {
@@ -2325,7 +2331,7 @@ namespace Consolidator.Core
                     throw new Err(Err.Code.CommTimeout);
                 if ((rsp_length != 42) || (rsp_data[0] != tx_data[0]))
                     throw new Err(Err.Code.CommError);
-                data_in.modbus_out[n] = rsp_data.Skip(2).Take(rsp_length - 2).ToArray();
+                data_in.modbus_out[n] = rsp_data.Skip(2).Take(rsp_length - 10).ToArray();
                 return;
             }
             throw new Err(Err.Code.CommTimeout);
