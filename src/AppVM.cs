@@ -436,9 +436,12 @@ namespace Consolidator
                 OnPropertyChanged("CanHWWrite");
 
                 // The password field of the current configuration is editable only while the
-                // device is Connected.
+                // device is Connected, and writes to the unit that CommServices holds.
                 if (ConfigVM != null)
+                {
+                    ConfigVM.GeneralSettings.Device = () => CommServices.currentDevice_Hid;
                     ConfigVM.GeneralSettings.CanEditPass = (value == HardwareStatus.Connected);
+                }
             }
         }
 

@@ -2,13 +2,16 @@
  * Binds the device tag, buzzer on/off and buzzer pattern to a shared GeneralSettings object, and
  * offers set and clear passcode commands. Property setters return early when the value is
  * unchanged, so a no-op write fires no notification. The commands are built lazily on first read
- * and then reused, and whether clearing is allowed is derived from the editing flag and the stored
+ * and then reused, and whether clearing is allowed is derived from the editing flag and the unit's
  * password.
  */
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Consolidator.Core;
 using Consolidator.Framework;
+using Consolidator.Views;
 
 namespace Consolidator.ViewModels.Systems
 {
@@ -128,7 +131,14 @@ namespace Consolidator.ViewModels.Systems
             }
         }
 
-        private int Password;
+        /// <summary>
+        /// The password the connected unit holds, or 0 without one.
+        /// </summary>
+        private int Password => Device?.Invoke()?.password ?? 0;
+        /// <summary>
+        /// Gives the connected unit, or null; AppVM.HWStatus hands it on together with CanEditPass.
+        /// </summary>
+        public Func<ConsolidatorDevice> Device;
         private bool _canEditPass;
         private RelayCommand _setPassCommand;
         private RelayCommand _clearPassCommand;
@@ -153,9 +163,27 @@ namespace Consolidator.ViewModels.Systems
         public bool CanClearPass => this.CanEditPass && this.Password != 0;
         void SetPass()
         {
+            PasswordDialog dlg = new PasswordDialog(true, false);
+            dlg.Owner = System.Windows.Application.Current.MainWindow;
+            dlg.ShowDialog();
+
+            if (dlg.DialogResult == true)
+                WritePassword(dlg.PWDataVM.ValidationPassword);
         }
         void ClearPass()
         {
+            WritePassword(0);
+        }
+        /// <summary>
+        /// Writes the password to the connected unit, then, once the unit is ready again, tells
+        /// the page that CanClearPass may have changed.
+        /// </summary>
+        public async Task WritePassword(ushort password)
+        {
+            ConsolidatorDevice device = Device();
+            device.WritePassword(password);
+            await device.WhileNotReady();
+            base.OnPropertyChanged(nameof(this.CanClearPass));
         }
     }
 }
