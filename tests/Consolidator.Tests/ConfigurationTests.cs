@@ -12,7 +12,8 @@ namespace Consolidator.Tests
 {
     public class ConfigurationTests
     {
-        static readonly List<Card.Type> Cards = new List<Card.Type>
+        // One card of each kind, in the first four slots; the other test classes use it too.
+        internal static readonly List<Card.Type> Cards = new List<Card.Type>
         {
             Card.Type.PulseIn, Card.Type.AnalogIn, Card.Type.AnalogOut, Card.Type.RelayOut,
             Card.Type.Empty, Card.Type.Empty, Card.Type.Empty

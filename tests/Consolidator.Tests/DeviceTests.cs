@@ -138,8 +138,7 @@ namespace Consolidator.Tests
 
         static Configuration Seed()
         {
-            var cards = new List<Card.Type> { Card.Type.PulseIn, Card.Type.AnalogIn, Card.Type.AnalogOut, Card.Type.RelayOut, Card.Type.Empty, Card.Type.Empty, Card.Type.Empty };
-            var config = new ConfigurationVM(cards, true).Config;
+            var config = new ConfigurationVM(ConfigurationTests.Cards, true).Config;
             config.MyGeneralSettings.device_tag = "Line 3";
             foreach (int i in new[] { 0, 5 })
             {

@@ -16,13 +16,7 @@ namespace Consolidator.Tests
 {
     public class InputOutputTests
     {
-        static readonly List<Card.Type> Cards = new List<Card.Type>
-        {
-            Card.Type.PulseIn, Card.Type.AnalogIn, Card.Type.AnalogOut, Card.Type.RelayOut,
-            Card.Type.Empty, Card.Type.Empty, Card.Type.Empty
-        };
-
-        readonly ConfigurationVM vm = new ConfigurationVM(Cards, false);
+        readonly ConfigurationVM vm = new ConfigurationVM(ConfigurationTests.Cards, false);
 
         // The group of the given type under "Inputs" or "Outputs", as the navigation tree holds it.
         T Group<T>() where T : NavPageView
