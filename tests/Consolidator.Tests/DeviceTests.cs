@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -176,6 +177,31 @@ namespace Consolidator.Tests
         static string Text(Configuration config)
         {
             return string.Join("\n", config.GetFileData().itemList.Select(i => $"{i.Item1} {i.Item2} {Convert.ToHexString(i.Item3)}"));
+        }
+
+        /// <summary>Attaches or detaches the unit and raises the library's event, as it does then.</summary>
+        static void Attach(DeviceManager manager, UsbHidDevice unit, string eventName)
+        {
+            typeof(DeviceManager).GetProperty(nameof(DeviceManager.SpecifiedDevice)).SetValue(manager, unit);
+            ((EventHandler)typeof(DeviceManager).GetField(eventName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager))(manager, EventArgs.Empty);
+        }
+
+        [Fact]
+        public void StatusFollowsTheUnitAndTheFirstReadRunsOnArrival()
+        {
+            var statuses = new List<HardwareStatus>();
+            var comm = new CommServices(statuses.Add);
+            // No unit is attached on this machine, so nothing is reported.
+            Assert.Empty(statuses);
+
+            Attach(comm.HidDeviceManager, new StandInUnit(Seed()), nameof(DeviceManager.OnActiveConsolidatorArrived));
+            ConsolidatorDevice device = comm.currentDevice_Hid;
+            Assert.True(device.WhileNotReady().Wait(5000));
+            Assert.Equal("Line 3", device.GetConfiguration().MyGeneralSettings.device_tag);
+
+            Attach(comm.HidDeviceManager, null, nameof(DeviceManager.OnActiveConsolidatorRemoved));
+            Assert.Equal(new[] { HardwareStatus.Connected, HardwareStatus.Disconnected }, statuses);
+            Assert.Null(comm.currentDevice_Hid);
         }
 
         [Fact]
