@@ -151,8 +151,8 @@ namespace Consolidator.Tests
             var config = new Configuration(Cards);
             int used = config.MyUnitConfig.AddCustomUnit(new CustomUnit { tag = "gal", type = Units.Type.VOLUME, base_pick = 1, factor = 2 });
             int unused = config.MyUnitConfig.AddCustomUnit(new CustomUnit { tag = "rod", type = Units.Type.DISTANCE, base_pick = 1, factor = 5 });
-            var channel = new Channel(0);
-            channel.units.pick = used | (int)Units.Pick_Masks.CUSTOM;
+            // A new channel shares the static "no units" object, so it gets units of its own.
+            var channel = new Channel(0) { units = new Units(Units.Type.VOLUME, used | (int)Units.Pick_Masks.CUSTOM) };
             config.SetChannel(channel, 0);
             var vm = new ConfigurationVM(config);
             var page = Page<CustomUnitSettingsVM>(vm);
