@@ -150,6 +150,26 @@ namespace Consolidator.Tests
         }
 
         [Fact]
+        public void RelayInputOfAnotherKindResetsThePointsItShows()
+        {
+            var page = Page<RelayOutputSettingsVM>(1);
+            page.InsertItem(1, 90, 85);
+            page.SelectedIndex = 1;
+            page.EnableFailSafe = true;
+            var raised = new List<string>();
+            page.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            vm.Config.SetChannel(new Channel(0), 0);
+
+            page.SetInputSource(new SourceID(Source.Channel, 0));
+            page.DeleteItemCommand.Execute(null);
+
+            Assert.Equal(new[] { (1, 80f, 70f) }, page.Items.Select(i => (i.LabelIndex, i.SetPoint, i.ResetPoint)));
+            Assert.Equal(new[] { 80f }, Reopened().GetRelayOut(1).set_pt);
+            Assert.Subset(raised.ToHashSet(), new HashSet<string> { "SetPoint", "ResetPoint", "BreakOption", "EnableFailSafe",
+                "EnablePulseOutput", "PulseOnTime", "PulseOffTime", "InputUnitText" });
+        }
+
+        [Fact]
         public void DigitalOutputEditIsSaved()
         {
             var page = Page<DigitalOutputSettingsVM>(3);

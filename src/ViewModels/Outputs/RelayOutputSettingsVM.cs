@@ -74,14 +74,14 @@ namespace Consolidator.ViewModels.Outputs
             if (sourceSelectionDialog.DialogResult == true)
             {
                 SetInputSource(vm.sourceID);
-                // InputText is raised here because SetInputSource only raises the flag properties.
+                // InputText is raised here because SetInputSource does not raise it.
                 OnPropertyChanged(nameof(InputText));
             }
         }
         /// <summary>
         /// Does nothing when both SOURCE and ID match the current input.
         /// </summary>
-        private void SetInputSource(SourceID src_ID)
+        internal void SetInputSource(SourceID src_ID)
         {
             if (src_ID.SOURCE != relayOut.input_source.SOURCE || src_ID.ID != relayOut.input_source.ID)
             {
@@ -91,7 +91,8 @@ namespace Consolidator.ViewModels.Outputs
                     // A change of source kind turns off fail-safe and pulsing and sets both pulse
                     // times to 10 deciseconds (1.0 through PulseOnTime). It also replaces all
                     // set/reset pairs with a single 80/70 pair and writes 0 to break_option.
-                    // Changing only the ID within the same kind keeps these settings.
+                    // Changing only the ID within the same kind keeps these settings. The point
+                    // list and the shown values follow the reset, and no row stays selected.
                     relayOut.is_fail_safe = false;
                     relayOut.is_pulse_output = false;
                     relayOut.pulse_output_on_dsec = 10;
@@ -102,9 +103,21 @@ namespace Consolidator.ViewModels.Outputs
                     relayOut.set_pt.Add(80.0F);
                     relayOut.reset_pt.Add(70.0F);
                     relayOut.break_option = 0;
+
+                    Items.Clear();
+                    Items.Add(new ListItem(0, 80.0F, 70.0F));
+                    SelectedIndex = -1;
+                    OnPropertyChanged(nameof(SetPoint));
+                    OnPropertyChanged(nameof(ResetPoint));
+                    OnPropertyChanged(nameof(BreakOption));
+                    OnPropertyChanged(nameof(EnableFailSafe));
+                    OnPropertyChanged(nameof(EnablePulseOutput));
+                    OnPropertyChanged(nameof(PulseOnTime));
+                    OnPropertyChanged(nameof(PulseOffTime));
                 }
 
                 relayOut.input_source = new SourceID(src_ID);
+                OnPropertyChanged(nameof(InputUnitText));
 
                 relayOut.alternation_ID = 0; // disable the alternation first
 

@@ -255,6 +255,7 @@ namespace Consolidator.ViewModels.Totals
                 total.input_source = new SourceID(src_ID);
                 OnPropertyChanged(nameof(ConditionalParametersVisible));
                 OnPropertyChanged(nameof(IsKFactor));
+                OnPropertyChanged(nameof(ConversionFactor));
                 OnPropertyChanged(nameof(InputText));
                 OnPropertyChanged(nameof(UnitsText));
                 OnPropertyChanged(nameof(KFactorUnitText));
