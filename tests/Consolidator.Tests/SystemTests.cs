@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Consolidator.Core;
 using Consolidator.ViewModels;
+using Consolidator.ViewModels.Alarms;
+using Consolidator.ViewModels.Channels;
 using Consolidator.ViewModels.Inputs;
 using Consolidator.ViewModels.Systems;
 using Xunit;
@@ -127,6 +129,29 @@ namespace Consolidator.Tests
             page.DeleteColor();
             Assert.Equal("None", page.AlarmColorProfiles.Single().Name);
             Assert.False(page.CanDeleteColors);
+        }
+
+        [Fact]
+        public void ItemColorDialogsStartOnTheStoredProfile()
+        {
+            var vm = new ConfigurationVM(Cards);
+            var colors = Page<ColorSettingsVM>(vm);
+            var alarmColors = Page<AlarmColorSettingsVM>(vm);
+            foreach (var name in new[] { "A", "B", "C", "D" })
+            {
+                colors.AddNewColor();
+                colors.SelectedProfile.Name = name;
+                alarmColors.AddNewColor();
+                alarmColors.SelectedProfile.Name = name;
+            }
+            colors.SelectedProfile = colors.ColorProfiles[0];
+            colors.DeleteColor();
+            alarmColors.MoveProfileUp();
+
+            // An item stores the profile's slot + 1: "D" is in slot 3, and 0 is the default.
+            Assert.Equal("D", new ColorSettingsVM(vm.Config.MyColorSettings, 4, ChannelSettingsVM.DefaultColor).SelectedProfile.Name);
+            Assert.Equal("Default", new ColorSettingsVM(vm.Config.MyColorSettings, 0, ChannelSettingsVM.DefaultColor).SelectedProfile.Name);
+            Assert.Equal("C", new AlarmColorSettingsVM(vm.Config.MyAlarmColorSettings, 3, AlarmSettingsVM.DefaultColor).SelectedProfile.Name);
         }
 
         [Fact]

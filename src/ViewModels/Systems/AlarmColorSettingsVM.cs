@@ -95,11 +95,12 @@ namespace Consolidator.ViewModels.Systems
             NavMenuName = "Colors";
             PageTitleName = "Colors";
             AlarmColorProfiles = new ObservableCollection<AlarmColorVM>(CreateAllAlarmColorVMs());
-            // Dialog mode puts the caller's default colour first and adds no None placeholder, so
-            // index counts that default; e.g. index 0 selects the default and index 2 selects the
-            // second stored colour.
+            // Dialog mode puts the caller's default colour first and adds no None placeholder.
+            // index is the alarm's stored colour, the slot + 1: 0 selects the default and any
+            // other value the row that shows that slot; a slot no longer in use selects the
+            // default.
             AlarmColorProfiles.Insert(0, new AlarmColorVM(dlgDefault));
-            SelectedProfile = AlarmColorProfiles[index]; 
+            SelectedProfile = AlarmColorProfiles[Array.IndexOf(colorSettings.color_order, index - 1, 0, colorSettings.color_count) + 1];
         }
 
         /// <summary>

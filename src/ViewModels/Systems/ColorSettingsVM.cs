@@ -129,9 +129,10 @@ namespace Consolidator.ViewModels.Systems
             ColorProfiles = new ObservableCollection<ColorVM>(CreateAllColorVMs());
             //Add default color to the top of the list
             ColorProfiles.Insert( 0, new ColorVM(dlgDefault));
-            // index counts the inserted default, so 0 selects dlgDefault and 1 selects the first
-            // stored profile.
-            SelectedProfile = ColorProfiles[index];
+            // index is the item's stored colour, the slot + 1, so 0 selects dlgDefault and any
+            // other value selects the row that shows that slot; a slot no longer in use selects
+            // dlgDefault.
+            SelectedProfile = ColorProfiles[System.Array.IndexOf(colorSettings.color_order, index - 1, 0, colorSettings.color_count) + 1];
         }      
 
 
