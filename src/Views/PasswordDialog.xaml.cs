@@ -20,8 +20,14 @@ namespace Consolidator.Views
             entry.Focus();
         }
 
+        /// <summary>
+        /// Reads the entry itself, so a value typed and confirmed with Enter is not lost; an entry
+        /// that is not a number from 0 to 65535 keeps the dialog open.
+        /// </summary>
         public void OK_Click(object sender, RoutedEventArgs e)
         {
+            if (!ushort.TryParse(entry.Text, out ushort password)) return;
+            PWDataVM.ValidationPassword = password;
             DialogResult = true;
         }
     }

@@ -2,6 +2,7 @@
  * Edits one set/reset pair of a relay's point list.
  */
 using System.Windows;
+using System.Windows.Input;
 
 namespace Consolidator.Views
 {
@@ -21,6 +22,8 @@ namespace Consolidator.Views
 
         public void OK_Click(object sender, RoutedEventArgs e)
         {
+            // Clearing the focus updates a box still being edited, as when Enter pressed OK.
+            FocusManager.SetFocusedElement(this, null);
             DialogResult = true;
         }
     }

@@ -2,6 +2,7 @@
  * Edits a time given in seconds as hours, minutes and seconds; GetTime gives it back in seconds.
  */
 using System.Windows;
+using System.Windows.Input;
 
 namespace Consolidator.Views
 {
@@ -28,6 +29,8 @@ namespace Consolidator.Views
 
         public void OK_Click(object sender, RoutedEventArgs e)
         {
+            // Clearing the focus updates a box still being edited, as when Enter pressed OK.
+            FocusManager.SetFocusedElement(this, null);
             DialogResult = true;
         }
     }

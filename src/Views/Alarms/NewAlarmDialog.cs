@@ -3,6 +3,7 @@
  * caller to read after OK.
  */
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using Consolidator.ViewModels.Alarms;
 
@@ -19,6 +20,8 @@ namespace Consolidator.Views.Alarms
         }
         public void OK_Click(object sender, RoutedEventArgs e)
         {
+            // Clearing the focus updates a box still being edited, as when Enter pressed OK.
+            FocusManager.SetFocusedElement(this, null);
             // Closes the dialog, so ShowDialog returns true.
             this.DialogResult = true;
         }

@@ -3,6 +3,7 @@
  * the caller to read after OK.
  */
 using System.Windows;
+using System.Windows.Input;
 using Consolidator.ViewModels.Screens;
 
 namespace Consolidator.Views.Screens
@@ -18,6 +19,8 @@ namespace Consolidator.Views.Screens
         }
         public void OK_Click(object sender, RoutedEventArgs e)
         {
+            // Clearing the focus updates a box still being edited, as when Enter pressed OK.
+            FocusManager.SetFocusedElement(this, null);
             // Closes the dialog, so ShowDialog returns true.
             this.DialogResult = true;
         }
