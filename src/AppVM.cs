@@ -132,6 +132,8 @@ namespace Consolidator
                 ActiveView = null;
                 ConfigVM = new ConfigurationVM(config);
                 ActiveView = ConfigVM;
+                // As after New, the new configuration's General page gets the connected unit.
+                HWStatus = HWStatus;
             }
         }
 
