@@ -102,7 +102,8 @@ namespace Consolidator.Tests
                     return new byte[] { 7, (byte)(BitConverter.ToUInt16(f, 1) == Password ? 1 : 0) };
                 if (Shape.TryGetValue(c, out var s))
                     return (s.Count == 1 ? new byte[] { (byte)c } : new byte[] { (byte)c, f[1] }).Concat(tables[c][s.Count == 1 ? 0 : f[1]]).ToArray();
-                if (Shape.TryGetValue(c - 3, out s))
+                // One above a read is its write (22 the alarm colours, 53 an input card), not a used list.
+                if (Shape.TryGetValue(c - 3, out s) && !Shape.ContainsKey(c - 1))
                 {
                     var used = Enumerable.Range(0, s.Count).Where(i => tables[c - 3][i] != null).Select(i => (byte)i).ToArray();
                     return new byte[] { (byte)c, (byte)used.Length }.Concat(used).ToArray();
@@ -225,12 +226,13 @@ namespace Consolidator.Tests
             config.GetChannel(5).tag = "Level";
             config.SetTotal(new Total(2), 2);
             config.DeleteTimer(9);
+            config.MyAlarmColorSettings.colors[0].DisplayTag = "Hot";
 
             device.SendConfiguration(config);
             Run(device);
 
             Assert.Equal(ConsolidatorDevice.State.Idle, device.state);
-            Assert.Equal(new[] { "30", "62 5", "72 0", "93 8" }, unit.Written.Select(f => f[0] == 30 ? "30" : $"{f[0]} {f[1]}"));
+            Assert.Equal(new[] { "22", "30", "62 5", "72 0", "93 8" }, unit.Written.Select(f => f[0] < 33 ? $"{f[0]}" : $"{f[0]} {f[1]}"));
             device.ReadConfiguration();
             Run(device);
             Assert.Equal(Text(config), Text(device.GetConfiguration()));
