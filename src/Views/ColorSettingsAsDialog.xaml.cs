@@ -1,7 +1,7 @@
 /*
  * Dialog for choosing a PvColor entry: it binds a ColorSettingsVM built from the settings, the
- * starting index and the default color, and converts the chosen row into a color index when OK is
- * pressed.
+ * item's stored color index and the default color, and converts the chosen row into a color index
+ * when OK is pressed.
  */
 using Consolidator.Core;
 using Consolidator.ViewModels.Systems;
