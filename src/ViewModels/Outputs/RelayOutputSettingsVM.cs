@@ -105,7 +105,7 @@ namespace Consolidator.ViewModels.Outputs
                     relayOut.break_option = 0;
 
                     Items.Clear();
-                    Items.Add(new ListItem(0, 80.0F, 70.0F));
+                    Items.Add(new ListItem(0, relayOut.set_pt[0], relayOut.reset_pt[0]));
                     SelectedIndex = -1;
                     OnPropertyChanged(nameof(SetPoint));
                     OnPropertyChanged(nameof(ResetPoint));
