@@ -136,7 +136,7 @@ namespace Consolidator.Core
         {
             // Reads the tag from the first 16 bytes and cuts it at the first zero byte.
             tag = Encoding.UTF8.GetString(byteConfig, 0, MultiSourceCount_Max);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
 
             // A stored 1 gives SINGLE and a stored 6 gives DAY_TIME; 0 maps to UNKNOWN, which
             // reads no type-specific fields.
@@ -235,7 +235,7 @@ namespace Consolidator.Core
             // tag and of the source list.
             byte[] byteConfig = new byte[93];
 
-            Encoding.UTF8.GetBytes(tag.ToCharArray()).CopyTo(byteConfig, 0);
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, byteConfig, 0, TagLength, true, out _, out _, out _);
 
             // Reverses the decoding offset, so SINGLE is written as 1.
             byteConfig[16] = (byte)(alarm_type + 1);

@@ -70,7 +70,7 @@ namespace Consolidator.Core
         {
             // Reads the ten tag bytes and cuts the text at the first zero byte.
             DisplayTag = Encoding.UTF8.GetString(byteConfig, 0, 10);
-            DisplayTag = DisplayTag.Remove(DisplayTag.IndexOf('\0'));
+            DisplayTag = DisplayTag.Split('\0')[0];
             TextColorIndex = byteConfig[10];
             BackgroundColorIndex = byteConfig[11];
             BargraphColorIndex = byteConfig[12];
@@ -89,7 +89,7 @@ namespace Consolidator.Core
             // round trip.
             byte[] byteConfig = new byte[19];
 
-            Encoding.UTF8.GetBytes(DisplayTag).CopyTo(byteConfig, 0);
+            Encoding.UTF8.GetEncoder().Convert(DisplayTag.ToCharArray(), 0, DisplayTag.Length, byteConfig, 0, ColorTagLengthMax, true, out _, out _, out _);
             byteConfig[10] = (byte)TextColorIndex;
             byteConfig[11] = (byte)BackgroundColorIndex;
             byteConfig[12] = (byte)BargraphColorIndex;

@@ -59,7 +59,7 @@ namespace Consolidator.Core
         public AnalogIn(int slot, int pos, byte[] byteConfig) : this(slot, pos)
         {
             tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
 
             glitch_filter = (byteConfig[16] != 0);
             Power_On = (byteConfig[17] != 0);
@@ -74,7 +74,7 @@ namespace Consolidator.Core
         {
             byte[] byteConfig = new byte[28];
 
-            System.Text.Encoding.UTF8.GetBytes(tag).CopyTo(byteConfig, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, byteConfig, 0, TagLength, true, out _, out _, out _);
 
             byteConfig[16] = (byte)(glitch_filter ? 1 : 0);
             byteConfig[17] = (byte)(Power_On ? 1 : 0);

@@ -106,7 +106,7 @@ namespace Consolidator.Core
             this.tag = Encoding.UTF8.GetString(byteConfig, 0, TagLength + 1);
             // Cuts the tag at its first zero byte, so the 16-byte field yields only the characters
             // actually stored.
-            this.tag = this.tag.Remove(this.tag.IndexOf('\0'));
+            this.tag = this.tag.Split('\0')[0];
 
             // Byte 16 holds the source type and byte 17 its ID, while bytes 18 and 19 are skipped.
             this.input_source = new SourceID((Source)byteConfig[16], byteConfig[17]);
@@ -135,9 +135,9 @@ namespace Consolidator.Core
             // zero; that zero ends the tag when the record is read back.
             byte[] buffer = new byte[64];
 
-            // The encoded tag must stay under 16 bytes, so it neither reaches the source byte at
-            // 16 nor loses its zero terminator.
-            Encoding.UTF8.GetBytes(this.tag).CopyTo(buffer, 0);
+            // The encoded tag is cut to under 16 bytes, on a character boundary, so it neither
+            // reaches the source byte at 16 nor loses its zero terminator.
+            Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, buffer, 0, TagLength, true, out _, out _, out _);
             buffer[16] = (byte)this.input_source.SOURCE;
             buffer[17] = this.input_source.ID;
 

@@ -91,7 +91,7 @@ namespace Consolidator.Core
             // zeros becomes "Tank 1". If the field holds no zero byte, IndexOf returns -1 and
             // Remove throws ArgumentOutOfRangeException.
             tag = Encoding.UTF8.GetString(byteConfig, 0, TagLength + 1);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
 
             // Offset 16 (pane mode, written by GetByteConfig) is skipped on read; 17 is the source
             // kind, 18 its ID and 19 the math type.
@@ -589,10 +589,10 @@ namespace Consolidator.Core
         {
             byte[] byteConfig = new byte[480];
 
-            // The tag must encode to at most TagLength bytes so byte 15 stays zero as the
-            // terminator the constructor looks for; a null tag makes GetBytes throw
-            // ArgumentNullException.
-            Encoding.UTF8.GetBytes(tag).CopyTo(byteConfig, 0);
+            // The tag is cut to at most TagLength bytes, on a character boundary, so byte 15 stays
+            // zero as the terminator the constructor looks for; a null tag throws
+            // NullReferenceException.
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, byteConfig, 0, TagLength, true, out _, out _, out _);
             // Always 0x01; the byte-array constructor skips this offset.
             byteConfig[TagLength+1] = 0x01;    //pane mode
             byteConfig[TagLength+2] = (byte)input_source.SOURCE;

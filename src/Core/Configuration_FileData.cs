@@ -73,8 +73,10 @@ namespace Consolidator.Core
 				do
 				{
 					bracket_pos = Array.FindIndex (raw_data, pos, (byte b) => { return (b == (byte)'['); });
+					// No bracket left, as in an empty file or whitespace after the last line, ends the data.
+					if (bracket_pos < 0) break;
 
-					string t_str = System.Text.Encoding.UTF8.GetString(raw_data, pos, bracket_pos - pos);
+					string t_str = System.Text.Encoding.UTF8.GetString(raw_data, pos, bracket_pos - pos).Trim();
 					var x = t_str.Split(' ');
 					// The item kind is the position of the first word in itemString, and the
 					// second word is parsed as the decimal id.

@@ -35,7 +35,7 @@ namespace Consolidator.Core
             // Tag (before '\0')
             this.tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
             // trim off garbage at end of string
-            this.tag = tag.Remove(tag.IndexOf('\0'));
+            this.tag = tag.Split('\0')[0];
             this.user_function = new UserFunction(byteConfig[16], byteConfig[17]);
             // The polarity byte is inverted: 0 means active low and any other value means active
             // high. This matches GetByteConfig, which writes 0 when active_low is true.
@@ -46,7 +46,7 @@ namespace Consolidator.Core
         {
             byte[] resp = new byte[19];
 
-            System.Text.Encoding.UTF8.GetBytes(this.tag).CopyTo(resp, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, resp, 0, TagLength, true, out _, out _, out _);
             resp[16] = (byte)user_function.func;
             resp[17] = user_function.ext;
             resp[18] = (byte)(active_low ? 0 : 1);

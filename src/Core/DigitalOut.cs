@@ -49,7 +49,7 @@ namespace Consolidator.Core
             // Tag (before '\0')
             this.tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
             // trim off garbage at end of string
-            this.tag = tag.Remove(tag.IndexOf('\0'));
+            this.tag = tag.Split('\0')[0];
 
             // initial configuration
             this.input_source = new SourceID((Source)byteConfig[16], byteConfig[17]);
@@ -63,7 +63,7 @@ namespace Consolidator.Core
         {
             byte[] resp = new byte[20];
 
-            System.Text.Encoding.UTF8.GetBytes(this.tag).CopyTo(resp, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, resp, 0, TagLength, true, out _, out _, out _);
             resp[16] = (byte)input_source.SOURCE;
             resp[17] = input_source.ID;
 

@@ -143,7 +143,7 @@ namespace Consolidator.Core
             // Tag (before '\0')
             device_tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 32);
             // trim off garbage at end of string
-            device_tag = device_tag.Remove(device_tag.IndexOf('\0'));
+            device_tag = device_tag.Split('\0')[0];
             // Buzzer configuration
             this.enable_buzzer = byteConfig[32] != 0;
             this.Buzzer = (BuzzerType)byteConfig[33];
@@ -182,15 +182,15 @@ namespace Consolidator.Core
 
         /// <summary>
         /// Builds a new zeroed 124-byte array, so every offset not written here is sent as 0. The
-        /// tag's UTF-8 bytes should fit in offsets 0–31, since the reader takes only those 32
-        /// bytes. Passcode 1234 with the flag set is written as 0x8000 | 1234 = 34002 in
-        /// BitConverter's byte order at 118–119.
+        /// tag's UTF-8 bytes are cut to offsets 0–31, on a character boundary, since the reader
+        /// takes only those 32 bytes. Passcode 1234 with the flag set is written as
+        /// 0x8000 | 1234 = 34002 in BitConverter's byte order at 118–119.
         /// </summary>
         public byte[] GetByteConfig()
         {
             byte[] resp = new byte[124];
 
-            System.Text.Encoding.UTF8.GetBytes(this.device_tag).CopyTo(resp, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(this.device_tag.ToCharArray(), 0, this.device_tag.Length, resp, 0, 32, true, out _, out _, out _);
             resp[32] = (byte)(this.enable_buzzer ? 1 : 0);
             resp[33] = (byte)this.Buzzer;
             // backlight brightness

@@ -75,7 +75,7 @@ namespace Consolidator.Core
 			// tag (before '\0')
 			this.tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
 			// trim off garbage at end of string
-			this.tag = tag.Remove(tag.IndexOf('\0'));
+			this.tag = tag.Split('\0')[0];
 
 			//units / per_units
 			this.units = new Units((Units.Type)byteConfig[24], byteConfig[25]);
@@ -102,7 +102,7 @@ namespace Consolidator.Core
 		{
 			byte[] resp = new byte[56];
 
-			System.Text.Encoding.UTF8.GetBytes(this.tag).CopyTo(resp, 0);
+			System.Text.Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, resp, 0, TagLength, true, out _, out _, out _);
 
 			// Units
 			resp[16] = 2;

@@ -59,7 +59,7 @@ namespace Consolidator.Core
             //tag
             this.tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
             // trim off garbage at end of string
-            this.tag = tag.Remove(tag.IndexOf('\0'));
+            this.tag = tag.Split('\0')[0];
             //source
             input_source = new SourceID((Source)byteConfig[17], byteConfig[18]);
             //data type
@@ -76,7 +76,7 @@ namespace Consolidator.Core
             byte[] resp = new byte[32];
 
             //description tag
-            System.Text.Encoding.UTF8.GetBytes(this.tag).CopyTo(resp, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, resp, 0, TagLength, true, out _, out _, out _);
             resp[16] = 2;
 
             //input source

@@ -90,7 +90,7 @@ namespace Consolidator.Core
             // Tag (before '\0')
             this.tag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 16);
             // trim off garbage at end of string
-            this.tag = tag.Remove(tag.IndexOf('\0'));
+            this.tag = tag.Split('\0')[0];
             this.user_function = new UserFunction(byteConfig[16], byteConfig[17]);
             this.active_low = byteConfig[18] == 0;
             this.low_gate = byteConfig[19];
@@ -103,7 +103,7 @@ namespace Consolidator.Core
         {
             byte[] resp = new byte[24];
             //description tag
-            System.Text.Encoding.UTF8.GetBytes(this.tag).CopyTo(resp, 0);
+            System.Text.Encoding.UTF8.GetEncoder().Convert(this.tag.ToCharArray(), 0, this.tag.Length, resp, 0, TagLength, true, out _, out _, out _);
 
             //user function:
             resp[16] = (byte)user_function.func;

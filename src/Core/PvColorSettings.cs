@@ -180,7 +180,7 @@ namespace Consolidator.Core
         {
             // Decodes the 10 tag bytes, then cuts the text at the first zero character.
             DisplayTag = System.Text.Encoding.UTF8.GetString(byteConfig, 0, 10);
-            DisplayTag = DisplayTag.Remove(DisplayTag.IndexOf('\0'));
+            DisplayTag = DisplayTag.Split('\0')[0];
             TextColorIndex = byteConfig[10];
             BackgroundColorIndex = byteConfig[11];
             BargraphColorIndex = byteConfig[12];
@@ -194,7 +194,7 @@ namespace Consolidator.Core
             // The result array starts zero-filled, so the bytes after a short tag stay zero and
             // mark where the tag ends. Each index is stored as one byte, so only values 0 to 255
             // survive a round trip.
-            Encoding.UTF8.GetBytes(DisplayTag).CopyTo(result, 0);
+            Encoding.UTF8.GetEncoder().Convert(DisplayTag.ToCharArray(), 0, DisplayTag.Length, result, 0, ColorTagLengthMax, true, out _, out _, out _);
             result[10] = (byte)TextColorIndex;
             result[11] = (byte)BackgroundColorIndex;
             result[12] = (byte)BargraphColorIndex;

@@ -104,7 +104,7 @@ namespace Consolidator.Core
             // Reads the whole 16-byte tag field and cuts it at the first zero byte, so the field
             // must contain a terminator.
             this.tag = Encoding.UTF8.GetString(byteConfig, 0, TagLength + 1);
-            this.tag = tag.Remove(tag.IndexOf('\0'));
+            this.tag = tag.Split('\0')[0];
 
             // Byte 16 is the input source kind and byte 17 is its packed slot/position ID.
             input_source = new SourceID((Source)byteConfig[16], byteConfig[17]);
@@ -153,9 +153,9 @@ namespace Consolidator.Core
             // 34 and 35 are never written and stay zero.
             byte[] ret = new byte[36 + 32 + 32 + 2];
 
-            // The UTF-8 tag must be at most 15 bytes so that a zero byte remains inside the
-            // 16-byte field for the reader to stop at.
-            Encoding.UTF8.GetBytes(tag).CopyTo(ret, 0);
+            // The UTF-8 tag is cut to at most 15 bytes, on a character boundary, so that a zero
+            // byte remains inside the 16-byte field for the reader to stop at.
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, ret, 0, TagLength, true, out _, out _, out _);
 
             ret[16] = (byte)input_source.SOURCE;
             ret[17] = input_source.ID;

@@ -87,7 +87,7 @@ namespace Consolidator.Core
             : base()
         {
             title = System.Text.Encoding.UTF8.GetString(byteConfig, 0, Screen.TitleLength+1);
-            title = title.Remove(title.IndexOf('\0'));
+            title = title.Split('\0')[0];
             show_title = (byteConfig[24] != 0);
 
             // Byte 25 is the source count. Pairs of (kind, ID) follow from offset 26, with room
@@ -118,7 +118,7 @@ namespace Consolidator.Core
             // The size is 24 title bytes, 1 show-title byte, 1 count byte, 16 source bytes, 6 flag
             // bytes, 2 dwell bytes and 8 function bytes, 58 in all.
             byte[] ret = new byte[TitleLength+1+1+1 + 2*8 + 1*6 + 2 + 2*4];
-            Encoding.UTF8.GetBytes(title).CopyTo(ret, 0);
+            Encoding.UTF8.GetEncoder().Convert(title.ToCharArray(), 0, title.Length, ret, 0, TitleLength, true, out _, out _, out _);
             ret[24] = (byte)(this.show_title ? 1 : 0);
 
             ret[25] = (byte)sources.Count;

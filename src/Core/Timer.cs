@@ -54,7 +54,7 @@ namespace Consolidator.Core {
             // The tag takes 16 bytes and is cut at its first NUL; TagLength of 15 leaves room for
             // that terminator.
             tag = Encoding.UTF8.GetString(byteConfig, 0, 16);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
 
             byte byte1 = byteConfig[16];
             // Bit 0 is not read. Bits 1-2 hold decimals, bit 3 show_bg, bit 4 count_down and bits
@@ -87,7 +87,7 @@ namespace Consolidator.Core {
         public override byte[] GetByteConfig() {
             byte[] rtn = new byte[0x30];
 
-            Encoding.UTF8.GetBytes(tag).CopyTo(rtn, 0);
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, rtn, 0, TagLength, true, out _, out _, out _);
             // Bit 0 is always set on write. Decimals must stay within 0 to 3 to fit bits 1-2. For
             // example, decimals 2, show_bg on, count_down off and power_up_option 1 give
             // 0x01|0x04|0x08|0x20 = 0x2D.

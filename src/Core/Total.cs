@@ -51,7 +51,7 @@ namespace Consolidator.Core {
             // The tag takes 16 bytes and is cut at the first NUL; TagLength 15 leaves room for it.
             // Byte 16 is skipped on read.
             tag = Encoding.UTF8.GetString(byteConfig, 0, 16);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
             input_source = new((Source)Convert.ToInt32(byteConfig[17]), byteConfig[18]);
             // per_units is not part of the record, so it keeps the default set by this(i).
             units = new(
@@ -77,7 +77,7 @@ namespace Consolidator.Core {
         public override byte[] GetByteConfig() {
             byte[] rtn = new byte[72];
 
-            Encoding.UTF8.GetBytes(tag).CopyTo(rtn, 0);
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, rtn, 0, TagLength, true, out _, out _, out _);
             // Byte 16 is always 0x01 on write and ignored on read.
             rtn[16] = (byte)0x01;
             rtn[17] = (byte)input_source.SOURCE;

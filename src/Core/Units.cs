@@ -134,7 +134,7 @@ namespace Consolidator.Core {
             // The tag is read from bytes 0 to 8 and cut at the first NUL; TagLength of 8 leaves
             // the ninth byte for it. Byte 11 is unused.
             tag = Encoding.UTF8.GetString(byteConfig, 0, 9);
-            tag = tag.Remove(tag.IndexOf('\0'));
+            tag = tag.Split('\0')[0];
             type = (Units.Type)byteConfig[9];
             base_pick = byteConfig[10];
             // factor is a float in bytes 12 to 15, in the machine's byte order, matching
@@ -143,7 +143,7 @@ namespace Consolidator.Core {
         }
         public byte[] GetByteConfig() {
             byte[] rtn = new byte[16];
-            Encoding.UTF8.GetBytes(tag).CopyTo(rtn, 0);
+            Encoding.UTF8.GetEncoder().Convert(tag.ToCharArray(), 0, tag.Length, rtn, 0, TagLength, true, out _, out _, out _);
             rtn[9] = (byte)type;
             rtn[10] = (byte)base_pick;
             System.BitConverter.GetBytes(factor).CopyTo(rtn, 12);

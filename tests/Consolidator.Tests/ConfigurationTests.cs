@@ -41,7 +41,12 @@ namespace Consolidator.Tests
         {
             var config = new ConfigurationVM(Cards, true).Config;
             config.SetChannel(new Channel(3) { tag = "Flow" }, 3);
-            config.SetTotal(new Total(1), 1);
+            // Tags that fill their field, or whose letters encode to more bytes than it holds.
+            config.SetTotal(new Total(1) { tag = "Débit très haut" }, 1);
+            config.GetDigitalIn(0).tag = config.GetDigitalOut(0).tag = "Débit très haut";
+            config.AddScreen(new Screen { title = "Températures à l’entrée" });
+            config.MyUnitConfig.AddCustomUnit(new CustomUnit { tag = "µµµµµµµµ", type = Units.Type.VOLUME, base_pick = 1, factor = 2 });
+            config.MyGeneralSettings.device_tag = "Multivariable Controller Line 12";
             string path = Path.GetTempFileName();
 
             config.GetFileData().Save(path);
@@ -49,6 +54,11 @@ namespace Consolidator.Tests
 
             Assert.Equal(Lines(config), Lines(opened));
             Assert.Equal("Flow", opened.GetChannel(3).tag);
+            Assert.Equal(new[] { "Débit très ha", "Débit très ha", "Débit très ha", "Températures à l’en", "µµµµ", "Multivariable Controller Line 12" },
+                new[] { opened.GetTotal(1).tag, opened.GetDigitalIn(0).tag, opened.GetDigitalOut(0).tag, opened.GetScreen(0).title, opened.MyUnitConfig.GetCustomUnit(0).tag, opened.MyGeneralSettings.device_tag });
+            // A newline left after the last line, as an editor may add, ends the data.
+            File.AppendAllText(path, "\n");
+            Assert.Equal(Lines(config), Lines(new Configuration(Configuration.FileData.Load(path))));
             File.Delete(path);
         }
 
