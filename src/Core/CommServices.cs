@@ -39,13 +39,13 @@ namespace Consolidator.Core
             // already reach them.
             HidDeviceManager.OnActiveConsolidatorArrived += OnActiveConsolidatorArrived;
             HidDeviceManager.OnActiveConsolidatorRemoved += OnActiveConsolidatorRemoved;
-            HidDeviceManager.FireStartupEvents();
 
             updateTimer.Elapsed += Update;
             // Polls every 2 s until a device arrives. CreateNewActiveConsolidator then shortens
-            // the interval to 100 ms.
+            // the interval to 100 ms, also for a device already attached at startup.
             updateTimer.Interval = 2000;
             updateTimer.Start();
+            HidDeviceManager.FireStartupEvents();
         }
 
         private void OnActiveConsolidatorArrived(object sender, EventArgs e)
@@ -74,7 +74,7 @@ namespace Consolidator.Core
             // System.Timers raises Elapsed on pool threads. Stopping here keeps a slow device
             // update from overlapping the next tick.
             updateTimer.Stop();
-            if (currentDevice_Hid != null) currentDevice_Hid.Update();
+            currentDevice_Hid?.Update();
             updateTimer.Start();
         }
 
@@ -207,7 +207,8 @@ namespace Consolidator.Core
             private void OnDeviceRemoved(object sender, EventArgs e)
             {
                 // Removal completes any pending command with an empty reply, so the caller is not
-                // left waiting for the timeout.
+                // left waiting for the timeout. The port is then done with, and stops listening.
+                HidDeviceManager.OnActiveConsolidatorRemoved -= OnDeviceRemoved;
                 GotResponse(null, 0);
             }
 

@@ -591,12 +591,13 @@ namespace Consolidator.Core
             try
             {
                 ConfigRead();
+                state = State.Idle;
             }
             catch
             {
+                data_in = null;
                 state = State.Failed;
             }
-            state = State.Idle;
             // Clearing the flag lets the next Update poll pick up the new state.
             state_Waiting = false;
         }

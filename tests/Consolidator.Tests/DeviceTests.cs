@@ -289,17 +289,27 @@ namespace Consolidator.Tests
         [Fact]
         public void SilentUnitEndsTheReadAsFailed()
         {
-            var unit = new StandInUnit(Seed());
-            ConsolidatorDevice device = Connect(unit);
-            unit.Silent = true;
+            var unit = new StandInUnit(Seed()) { Silent = true };
+            var device = new ConsolidatorDevice(new CommServices.HidPort(new StandInManager(unit), unit));
+            void EndsFailed()
+            {
+                device.Update();
+                for (var end = DateTime.Now.AddSeconds(3); device.state_Waiting && DateTime.Now < end; )
+                    Thread.Sleep(10);
+                Assert.Equal(ConsolidatorDevice.State.Failed, device.state);
+                Assert.Null(device.GetConfiguration().GetChannel(0));
+            }
 
+            // The read on arrival, then a requested read after a good one.
+            EndsFailed();
+            unit.Silent = false;
+            Run(device);
             device.ReadConfiguration();
-            device.Update();
-            for (var end = DateTime.Now.AddSeconds(3); device.state_Waiting && DateTime.Now < end; )
-                Thread.Sleep(10);
-
-            Assert.Equal(ConsolidatorDevice.State.Failed, device.state);
-            Assert.Null(device.GetConfiguration().GetChannel(0));
+            Run(device);
+            Assert.NotNull(device.GetConfiguration().GetChannel(0));
+            unit.Silent = true;
+            device.ReadConfiguration();
+            EndsFailed();
             Run(device);
         }
     }
