@@ -78,6 +78,7 @@ namespace Consolidator.Core
         /// </summary>
         public PulseIn(DigitalIn copy) : base(copy)
         {
+            this.SOURCE = Source.PulseIn;
             this.my_type = 0;
             this.low_gate = 1;
             this.high_gate = 2;
