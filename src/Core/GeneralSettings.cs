@@ -135,6 +135,12 @@ namespace Consolidator.Core
 
             this.enable_passcode = prevGeneralSettings.enable_passcode;
             this.passcode = prevGeneralSettings.passcode;
+
+            this.mac_address = prevGeneralSettings.mac_address;
+            this.dhcp = prevGeneralSettings.dhcp;
+            this.ip_addr = (int[])prevGeneralSettings.ip_addr.Clone();
+            this.port = prevGeneralSettings.port;
+            this.tcp_udp = prevGeneralSettings.tcp_udp;
         }
 
         // Functions for reading/writing Config.GeneralSettings as byte array
@@ -150,8 +156,9 @@ namespace Consolidator.Core
 
             // backlight brightness
             backlight_percent = byteConfig[56];
-            // round off to nearest percent (as a reversal of the percentage for the device)
-            backlight_percent = ((128 - backlight_percent) * 100) / 128;
+            // round off to nearest percent, halves down (as a reversal of the percentage for the
+            // device, so every percent written reads back the same)
+            backlight_percent = ((128 - backlight_percent) * 100 + 63) / 128;
             // refresh rate
             refresh_dsec = byteConfig[57];
             // show comma
