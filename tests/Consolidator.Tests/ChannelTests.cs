@@ -138,6 +138,30 @@ namespace Consolidator.Tests
             Assert.Equal(new[] { "1.", "2.", "3.", "4." }, editor.Items.Select(i => i.LabelIndex));
         }
 
+        // The editors that keep a list of sources offer Move Down only for a selected row with one below.
+        [Fact]
+        public void SourceListsMoveDownOnlyFromASelectedRow()
+        {
+            var vm = new ConfigurationVM(Cards, false);
+            var page = AddChannel(vm, 0);
+            var weighted = new Math_WAverage();
+            weighted.weights.AddRange(new[] { 1.0, 2.0 });
+            foreach (Math_ math in new Math_[] { new Math_Sum(), new Math_Average(), weighted, new Math_Greatest(), new Math_Least() })
+            {
+                dynamic list = math;
+                list.SourceIDs.AddRange(new[] { new SourceID(Source.Channel, 1), new SourceID(Source.Channel, 2) });
+                page.channel.MyMath = math;
+                dynamic editor = new ChannelSettingsVM(vm, page.channel, page.index).MathFunctionVM;
+
+                editor.SelectedIndex = -1;
+                Assert.False(editor.CanMoveDown, math.Type.ToString());
+                editor.SelectedIndex = 0;
+                editor.MoveDownCommand.Execute(null);
+                Assert.Equal(new byte[] { 2, 1 }, ((List<SourceID>)list.SourceIDs).Select(s => s.ID));
+                Assert.False(editor.CanMoveDown);
+            }
+        }
+
         // Input B of a difference is offered with the units of input A and without the channel
         // itself, as MathVM_Diff hands them to the source dialog.
         [Fact]

@@ -290,7 +290,7 @@ namespace Consolidator.ViewModels.Channels.Functions
         public bool CanMoveDown
         {
             // IsListEnabled keeps this false while only the "None" placeholder is shown.
-            get => SelectedIndex < (Items.Count - 1) && IsListEnabled;
+            get => SelectedIndex >= 0 && SelectedIndex < (Items.Count - 1) && IsListEnabled;
         }
 
         public bool CanAddItem

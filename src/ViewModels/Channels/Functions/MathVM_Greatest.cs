@@ -290,7 +290,7 @@ namespace Consolidator.ViewModels.Channels.Functions
         {
             // False while only the placeholder is shown, because IsListEnabled then needs at least
             // one real source.
-            get => SelectedIndex < (Items.Count - 1) && IsListEnabled;
+            get => SelectedIndex >= 0 && SelectedIndex < (Items.Count - 1) && IsListEnabled;
         }
 
         public bool CanAddItem

@@ -204,7 +204,7 @@ namespace Consolidator.ViewModels.Channels.Functions
 		}
 
 		public bool CanMoveUp { get { return (SelectedIndex > 0); } }
-		public bool CanMoveDown { get { return (SelectedIndex < Items.Count - 1 && IsListEnabled); } }
+		public bool CanMoveDown { get { return (SelectedIndex >= 0 && SelectedIndex < Items.Count - 1 && IsListEnabled); } }
 		/// <summary>
 		/// The limit comes from Math_Sum.SourceCount and is compared against Items.Count.
 		/// </summary>

@@ -347,7 +347,7 @@ namespace Consolidator.ViewModels.Channels.Functions
         #region conditional access
 
         public bool CanMoveUp => SelectedIndex > 0;
-        public bool CanMoveDown => (SelectedIndex < Items.Count - 1) && IsListEnabled;
+        public bool CanMoveDown => (SelectedIndex >= 0) && (SelectedIndex < Items.Count - 1) && IsListEnabled;
         public bool CanAddItem => Items.Count < Math_Sum.SourceCount;
         public bool CanDeleteItem => (_math.SourceIDs.Count > 0) && (SelectedIndex >= 0);
         public bool IsListEnabled => _math.SourceIDs.Count > 0;
