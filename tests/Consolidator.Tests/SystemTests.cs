@@ -101,6 +101,14 @@ namespace Consolidator.Tests
             ColorSettings opened = Reopened(vm).MyColorSettings;
             Assert.Equal(new[] { "C", "B" }, opened.color_order.Take(opened.color_count).Select(i => opened.colors[i].DisplayTag));
             Assert.Equal(9, opened.colors[opened.color_order[0]].BargraphColorIndex);
+
+            // In an item's colour dialog row 0 is the default, so "C" is on row 1.
+            var dialog = new ColorSettingsVM(vm.Config.MyColorSettings, 0, ChannelSettingsVM.DefaultColor);
+            dialog.SelectedProfile = dialog.ColorProfiles[1];
+            dialog.SelectedIndex = 1;
+            dialog.DeleteColor();
+            opened = Reopened(vm).MyColorSettings;
+            Assert.Equal(new[] { "B" }, opened.color_order.Take(opened.color_count).Select(i => opened.colors[i].DisplayTag));
         }
 
         [Fact]

@@ -306,9 +306,10 @@ namespace Consolidator.ViewModels.Systems
                     SelectedProfile = ColorProfiles[i - 1];
                 }
 
-                // ColorSettings is changed before the row leaves the view, and both use the
-                // position i taken before the selection moved.
-                _colorSettings.DeleteColor(i);
+                // ColorSettings is changed before the row leaves the view, and both go by the row
+                // i taken before the selection moved; in a dialog the stored position is one less
+                // because of the default row.
+                _colorSettings.DeleteColor(IsDialog ? i - 1 : i);
 
                 ColorProfiles.RemoveAt(i);
                 if (_colorSettings.color_count > 0)
