@@ -234,6 +234,8 @@ namespace Consolidator.ViewModels
                     RHS_SelectedIndex = 0;
                 }
             }            
+            // CUSTOM lists the custom units, which are stored with type NONE.
+            units.type = type;
         }    
         
         
@@ -249,10 +251,11 @@ namespace Consolidator.ViewModels
             }
             // On the units side, per-units follow LOGIC: a LOGIC units type forces LOGIC per-units
             // with pick 0, and any other type clears LOGIC per-units to a default Units shown as
-            // None. These checks read sel_units.type before SetupPickSelection changes it.
+            // None. These checks read the type just chosen, which SetupPickSelection then gives to
+            // sel_units.
             if (is_left_side)
             {
-                if (sel_units.type == Units.Type.LOGIC)
+                if (available_units_types[t] == Units.Type.LOGIC)
                 {
                     if (sel_per_units.type != Units.Type.LOGIC)
                     {
@@ -307,7 +310,8 @@ namespace Consolidator.ViewModels
                         txt_per_units = cfg.GetUnitString(sel_per_units, true);
                     }
                 }
-                sel_units.pick = unit_picks[I];
+                // An index past the picks, such as the No Selection line, stores pick 0.
+                sel_units.pick = I < unit_picks.Count ? unit_picks[I] : 0;
                 if (sel_units.type == Units.Type.NONE && sel_units.pick == 0)
                 {
                     txt_units = "None";

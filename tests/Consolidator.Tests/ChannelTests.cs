@@ -188,6 +188,36 @@ namespace Consolidator.Tests
             Assert.Equal(2, dialog.sourceID.ID);
         }
 
+        // The units dialog a channel opens: LOGIC units take LOGIC per-units and give them up
+        // again, and a custom unit is kept as type NONE with its custom pick.
+        [Fact]
+        public void UnitsDialogKeepsUnitsAndPerUnitsInStep()
+        {
+            var cfg = new ConfigurationVM(Cards, false).Config;
+            var types = Units.TypesList();
+            var dialog = new UnitSelectionDialogVM(cfg, new Units(Units.Type.VOLUME, 1), new Units(Units.Type.TIME, 1));
+
+            dialog.LHS_SelectedIndex = types.IndexOf(Units.Type.LOGIC);
+            Assert.Equal((Units.Type.LOGIC, 0), (dialog.sel_per_units.type, dialog.sel_per_units.pick));
+            dialog.LHS_SelectedIndex = types.IndexOf(Units.Type.VOLUME);
+            Assert.Equal(Units.Type.NONE, dialog.sel_per_units.type);
+
+            // With no custom units, CUSTOM shows only its No Selection line.
+            dialog.LHS_SelectedIndex = types.IndexOf(Units.Type.CUSTOM);
+            dialog.RHS_SelectedIndex = 0;
+            Assert.Equal((Units.Type.NONE, 0), (dialog.sel_units.type, dialog.sel_units.pick));
+
+            cfg.MyUnitConfig.AddCustomUnit(new CustomUnit { tag = "bbl" });
+            int drum = cfg.MyUnitConfig.AddCustomUnit(new CustomUnit { tag = "drum" });
+            dialog = new UnitSelectionDialogVM(cfg, new Units(Units.Type.VOLUME, 1), new Units());
+            dialog.LHS_SelectedIndex = types.IndexOf(Units.Type.CUSTOM);
+            dialog.RHS_SelectedIndex = 1;
+            dialog.ClickedRightLabel.Execute(null);
+            dialog.ClickedLeftLabel.Execute(null);
+            Assert.Equal((Units.Type.NONE, drum | 128), (dialog.sel_units.type, dialog.sel_units.pick));
+            Assert.Equal("drum", dialog.txt_units);
+        }
+
         [Fact]
         public void UserFunctionDialogBuildsTheFunctionFromGroupFunctionAndTarget()
         {
