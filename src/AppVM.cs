@@ -176,9 +176,8 @@ namespace Consolidator
 
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // Stores the dialog's InitialDirectory in user settings before the file is
-                // written.
-                Consolidator.Properties.Settings.Default.config_file_path = dlg.InitialDirectory;
+                // Stores the chosen file's folder in user settings before the file is written.
+                Consolidator.Properties.Settings.Default.config_file_path = System.IO.Path.GetDirectoryName(dlg.FileName);
                 Consolidator.Properties.Settings.Default.Save();
                 // Writes the current configuration's file data to the chosen path.
                 _configVM.Config.GetFileData().Save(dlg.FileName);
