@@ -832,8 +832,8 @@ namespace Consolidator.ViewModels.Alarms
         {
             get
             {
-                if (alarm.alarm_type == Alarm.Type.MULTISOURCE && alarm.sources.Count < 16)
-                    return true;
+                if (alarm.alarm_type == Alarm.Type.MULTISOURCE)
+                    return alarm.sources.Count < 16;
 
                 int count = cfg.GetAlarms_Used().Count;
                 if (!IsNew)
