@@ -704,13 +704,14 @@ namespace Consolidator.ViewModels.Channels.Functions
             }
         }
         /// <summary>
-        /// Raises notices only for InputText and UnitsText, not for SoloUnitText. An override that
-        /// skips the base call leaves these texts showing old values.
+        /// Raises notices for InputText, UnitsText and SoloUnitText. An override that skips the
+        /// base call leaves these texts showing old values.
         /// </summary>
         protected virtual void OnSourceUpdate()
         {
             OnPropertyChanged("InputText");
             OnPropertyChanged("UnitsText");
+            OnPropertyChanged("SoloUnitText");
         }
     }
 }
