@@ -125,7 +125,7 @@ namespace Consolidator.ViewModels.Outputs
             get => _mAOutput.scale_in[0];
             set
             {
-                System.Math.Round(value, 3, MidpointRounding.ToEven);
+                value = (float)System.Math.Round(value, 3, MidpointRounding.ToEven);
 
                 _mAOutput.scale_in[0] = value;
                 OnPropertyChanged(nameof(ScaleIn_1));

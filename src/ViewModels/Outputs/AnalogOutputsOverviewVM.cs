@@ -20,7 +20,7 @@ namespace Consolidator.ViewModels.Outputs
             _configVM = configVM;
             _config = configVM.Config;
             NavMenuName = "Analog Output";
-            PageTitleName = "Analog Input Settings Overview";
+            PageTitleName = "Analog Output Settings Overview";
             IsOverview = true;
             ChildPages = new ObservableCollection<NavPageView>(LoadAnalogOutputs());
         }
