@@ -292,9 +292,9 @@ namespace Consolidator.ViewModels.Outputs
             {
                 modbusOut.input_source = new SourceID(src_ID);
                 OnPropertyChanged(nameof(InputText));
-                // A new source resets Decimals to that source's decimal places, and any earlier
-                // manual setting is lost.
-                Decimals = config.GetSourceID_DP(src_ID);
+                // A new source resets Decimals to that source's decimal places, or to 0 for the
+                // bit type, and any earlier manual setting is lost.
+                Decimals = modbusOut.data_type == 0 ? 0 : config.GetSourceID_DP(src_ID);
             }
         }
         #endregion //CustomComponents
