@@ -75,8 +75,8 @@ namespace Consolidator.Core
 
         /// <summary>
         /// Image of what the device holds. ConfigRead rebuilds it and each successful write updates
-        /// it. It is null until the first read and after a failed ReadConfiguration, a case
-        /// GetConfiguration checks for.
+        /// it. It is null until the first read and after a failed one, on arrival or after
+        /// ReadConfiguration, a case GetConfiguration checks for.
         /// </summary>
         private RawData data_in;
         /// <summary>
