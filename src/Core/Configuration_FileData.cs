@@ -73,8 +73,9 @@ namespace Consolidator.Core
 				do
 				{
 					bracket_pos = Array.FindIndex (raw_data, pos, (byte b) => { return (b == (byte)'['); });
-					// No bracket left, as in an empty file or whitespace after the last line, ends the data.
-					if (bracket_pos < 0) break;
+					// No bracket left ends the data only where nothing but whitespace remains, as in an
+					// empty file or after the last line; other text fails as a file that is no setup.
+					if (bracket_pos < 0 && String.IsNullOrWhiteSpace(Encoding.UTF8.GetString(raw_data, pos, raw_data.Length - pos))) break;
 
 					string t_str = System.Text.Encoding.UTF8.GetString(raw_data, pos, bracket_pos - pos).Trim();
 					var x = t_str.Split(' ');

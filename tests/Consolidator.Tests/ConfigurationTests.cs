@@ -59,6 +59,9 @@ namespace Consolidator.Tests
             // A newline left after the last line, as an editor may add, ends the data.
             File.AppendAllText(path, "\n");
             Assert.Equal(Lines(config), Lines(new Configuration(Configuration.FileData.Load(path))));
+            // Plain text with no brackets is no configuration: Load fails, so Open says so.
+            File.WriteAllText(path, "this is not a configuration\n");
+            Assert.ThrowsAny<System.Exception>(() => Configuration.FileData.Load(path));
             File.Delete(path);
         }
 
