@@ -809,16 +809,16 @@ namespace Consolidator.Core
                 // Channels are written one at a time, and indices with no data_out entry are
                 // gathered for deletion. Example: if data_out has only channels 0-9, those ten are
                 // written if changed, and indices 10-98, 89 of them, form the list.
-                byte[] used_channels = new byte[99];
-                int used_channels_count = 0;
+                byte[] unused_channels = new byte[99];
+                int unused_channels_count = 0;
                 for (byte i = 0; i < 99; i++)
                 {
                     if (data_out.channels[i] != null)
                         Command_Write_Channel(i);
                     else
-                        used_channels[used_channels_count++] = i;
+                        unused_channels[unused_channels_count++] = i;
                 }
-                Command_Write_DeleteChannels(used_channels, used_channels_count);
+                Command_Write_DeleteChannels(unused_channels, unused_channels_count);
                 #endregion
 
                 #region TOTALS
@@ -826,8 +826,8 @@ namespace Consolidator.Core
                 // group is written when any of its four entries is present. A group with none
                 // present has its starting index queued, so the delete list holds at most 8 group
                 // starts.
-                byte[] used_totals = new byte[8];
-                int used_totals_count = 0;
+                byte[] unused_totals = new byte[8];
+                int unused_totals_count = 0;
                 for (byte i = 0; i < 32; i += 4)
                 {
                     if (data_out.totals[i] != null ||
@@ -836,15 +836,15 @@ namespace Consolidator.Core
                         data_out.totals[i + 3] != null)
                         Command_Write_Totals(i);
                     else
-                        used_totals[used_totals_count++] = i;
+                        unused_totals[unused_totals_count++] = i;
                 }
-                Command_Write_DeleteTotals(used_totals, used_totals_count);
+                Command_Write_DeleteTotals(unused_totals, unused_totals_count);
                 #endregion
 
                 #region ALARMS
                 // Alarms use the same four-per-group scheme: 16 groups starting at 0, 4, ..., 60.
-                byte[] used_alarms = new byte[16];
-                int used_alarms_count = 0;
+                byte[] unused_alarms = new byte[16];
+                int unused_alarms_count = 0;
                 for (byte i = 0; i < 64; i += 4)
                 {
                     if (data_out.alarms[i] != null ||
@@ -853,15 +853,15 @@ namespace Consolidator.Core
                         data_out.alarms[i + 3] != null)
                         Command_Write_Alarms(i);
                     else
-                        used_alarms[used_alarms_count++] = i;
+                        unused_alarms[unused_alarms_count++] = i;
                 }
-                Command_Write_DeleteAlarms(used_alarms, used_alarms_count);
+                Command_Write_DeleteAlarms(unused_alarms, unused_alarms_count);
                 #endregion
 
                 #region TIMERS
                 // Timers go eight per group: 4 groups starting at 0, 8, 16 and 24.
-                byte[] used_timers = new byte[4];
-                int used_timers_count = 0;
+                byte[] unused_timers = new byte[4];
+                int unused_timers_count = 0;
                 for (byte i = 0; i < 32; i += 8)
                 {
                     if (data_out.timers[i] != null ||
@@ -874,9 +874,9 @@ namespace Consolidator.Core
                         data_out.timers[i + 7] != null)
                         Command_Write_Timers(i);
                     else
-                        used_timers[used_timers_count++] = i;
+                        unused_timers[unused_timers_count++] = i;
                 }
-                Command_Write_DeleteTimers(used_timers, used_timers_count);
+                Command_Write_DeleteTimers(unused_timers, unused_timers_count);
                 #endregion
 
                 #region MODBUS INPUTS
