@@ -34,7 +34,7 @@ namespace Consolidator.Core
             ChangeStatus = statusAction;
 
             // Create a device notification watcher for our device class
-            HidDeviceManager = new DeviceManager(0x16D0, 0x0F1E);
+            HidDeviceManager = new DeviceManager(HidPort.VID, HidPort.PID);
             // Handlers are attached before FireStartupEvents, so any events that call raises
             // already reach them.
             HidDeviceManager.OnActiveConsolidatorArrived += OnActiveConsolidatorArrived;
