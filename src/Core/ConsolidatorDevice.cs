@@ -644,7 +644,7 @@ namespace Consolidator.Core
 
             // Byte 59 of the general settings holds the number of screens; for example, 3 reads
             // pages 0, 1 and 2 only.
-            int num_of_screens = data_in.general_settings[59];
+            int num_of_screens = data_in.general_settings[(int)Config.Gen.screen_count];
             for (int i = 0; i < num_of_screens; i++)
             {
                 Command_Read_Page(i);
@@ -754,7 +754,7 @@ namespace Consolidator.Core
 
                 // The screen count comes from data_out, whose general settings were just written
                 // above.
-                int num_of_screens = data_out.general_settings[59];
+                int num_of_screens = data_out.general_settings[(int)Config.Gen.screen_count];
 
                 for (int i = 0; i < num_of_screens; i++)
                 {

@@ -205,7 +205,7 @@ namespace Consolidator.Core
             resp[57] = (byte)refresh_dsec;
             resp[58] = (byte)(show_commas ? 1 : 0);
             //all other values will be ignored
-            resp[59] = 0;
+            resp[(int)Config.Gen.screen_count] = 0;
 
             // unused
             resp[88] = resp[89] = resp[90] = 0;
