@@ -242,9 +242,7 @@ namespace Consolidator.Core
 					ret.itemList.Add((FileData.Item.Channel, (byte)i, c.GetByteConfig()));
 				}
 			}
-			// The literal bounds here and in the next two loops equal TotalCount_Max,
-			// TimerCount_Max and AlarmCount_Max.
-			for (int i = 0; i < 32 /* total count */; i++)
+			for (int i = 0; i < TotalCount_Max; i++)
 			{
 				Total c = GetTotal(i);
 				if (c != null)
@@ -252,7 +250,7 @@ namespace Consolidator.Core
 					ret.itemList.Add((FileData.Item.Total, (byte)i, c.GetByteConfig()));
 				}
 			}
-			for (int i = 0; i < 32 /* timer count */; i++)
+			for (int i = 0; i < TimerCount_Max; i++)
 			{
 				Timer c = GetTimer(i);
 				if (c != null)
@@ -260,7 +258,7 @@ namespace Consolidator.Core
 					ret.itemList.Add((FileData.Item.Timer, (byte)i, c.GetByteConfig()));
 				}
 			}
-			for (int i = 0; i < 64 /* alarm count */; i++)
+			for (int i = 0; i < AlarmCount_Max; i++)
 			{
 				Alarm c = GetAlarm(i);
 				if (c != null)
@@ -367,7 +365,7 @@ namespace Consolidator.Core
 					ret.channels[i] = c.GetByteConfig() ;
 				}
 			}
-			for (int i = 0; i < 32 /* total count */; i++)
+			for (int i = 0; i < TotalCount_Max; i++)
 			{
 				Total c = GetTotal(i);
 				if (c != null)
@@ -375,7 +373,7 @@ namespace Consolidator.Core
 					ret.totals[i] = c.GetByteConfig();
 				}
 			}
-			for (int i = 0; i < 32 /* timer count */; i++)
+			for (int i = 0; i < TimerCount_Max; i++)
 			{
 				Timer c = GetTimer(i);
 				if (c != null)
@@ -383,7 +381,7 @@ namespace Consolidator.Core
 					ret.timers[i] = c.GetByteConfig();
 				}
 			}
-			for (int i = 0; i < 64 /* alarm count */; i++)
+			for (int i = 0; i < AlarmCount_Max; i++)
 			{
 				Alarm c = GetAlarm(i);
 				if (c != null)
