@@ -443,25 +443,25 @@ namespace Consolidator.Core
 				switch (card.MyType)
 				{
 					case SystemBuild.Card.Type.PulseIn:
-						for (int n = 0; n < 4; n++)
+						for (int n = 0; n < SystemBuild.Card.PulseInChannelCount; n++)
 						{
 							ret.slots[i][n] = card.GetItem(n).GetByteConfig();
 						}
 						break;
 					case SystemBuild.Card.Type.AnalogIn:
-						for (int n = 0; n < 4; n++)
+						for (int n = 0; n < SystemBuild.Card.AnalogInChannelCount; n++)
 						{
 							ret.slots[i][n] = card.GetItem(n).GetByteConfig();
 						}
 						break;
 					case SystemBuild.Card.Type.AnalogOut:
-						for (int n = 0; n < 5; n++)
+						for (int n = 0; n < SystemBuild.Card.AnalogOutChannelCount; n++)
 						{
 							ret.slots[i][n] = card.GetItem(n).GetByteConfig();
 						}
 						break;
 					case SystemBuild.Card.Type.RelayOut:
-						for (int n = 0; n < 5; n++)
+						for (int n = 0; n < SystemBuild.Card.RelayOutChannelCount; n++)
 						{
 							ret.slots[i][n] = card.GetItem(n).GetByteConfig();
 						}

@@ -14,7 +14,7 @@ namespace Consolidator.Core
     public class SlotCard_PulseIn : SystemBuild.Card
     {
         override public SystemBuild.Card.Type MyType { get; } = Card.Type.PulseIn;
-        override public int ItemCount { get { return 4; } }
+        override public int ItemCount { get { return Card.PulseInChannelCount; } }
 
         /// <summary>
         /// Has a fixed size of ItemCount and is filled by either constructor.
@@ -104,7 +104,7 @@ namespace Consolidator.Core
     public class SlotCard_AnalogIn : SystemBuild.Card
     {
         override public SystemBuild.Card.Type MyType { get; } = Card.Type.AnalogIn;
-        override public int ItemCount { get { return 4; } }
+        override public int ItemCount { get { return Card.AnalogInChannelCount; } }
 
         private AnalogIn[] analogIns;
         public SlotCard_AnalogIn(int slot)
@@ -169,7 +169,7 @@ namespace Consolidator.Core
     public class SlotCard_AnalogOut : SystemBuild.Card
     {
         override public SystemBuild.Card.Type MyType { get; } = Card.Type.AnalogOut;
-        override public int ItemCount { get { return 5; } }
+        override public int ItemCount { get { return Card.AnalogOutChannelCount; } }
 
         private AnalogOut[] analogOuts;
 
@@ -234,7 +234,7 @@ namespace Consolidator.Core
     public class SlotCard_RelayOut : SystemBuild.Card
     {
         override public SystemBuild.Card.Type MyType { get; } = Card.Type.RelayOut;
-        override public int ItemCount { get { return 5; } }
+        override public int ItemCount { get { return Card.RelayOutChannelCount; } }
 
         private RelayOut[] relays;
 
