@@ -99,19 +99,19 @@ namespace Consolidator.Core
 						// letters from 'A' plus 10.
 						if (msb <= (byte)'9')
 						{
-							n = (byte)(((byte)msb - (byte)'0') << 4);
+							n = (byte)((msb - (byte)'0') << 4);
 						}
 						else
 						{
-							n = (byte)(((byte)msb - (byte)'A' + 10) << 4);
+							n = (byte)((msb - (byte)'A' + 10) << 4);
 						}
 						if (lsb <= (byte)'9')
 						{
-							n += (byte)(((byte)lsb - (byte)'0'));
+							n += (byte)((lsb - (byte)'0'));
 						}
 						else
 						{
-							n += (byte)(((byte)lsb - (byte)'A' + 10));
+							n += (byte)((lsb - (byte)'A' + 10));
 						}
 						t_byte_data[i++] = n;
 					}
