@@ -116,11 +116,10 @@ namespace Consolidator.Core
 						t_byte_data[i++] = n;
 					}
 
-					byte[] final_byte_data = t_byte_data;
 					// Skips the closing bracket and the newline Save writes after it, so the next
 					// search starts on the next line.
 					pos = bracket_pos2 + 2;
-					data.itemList.Add((t_item, t_id, final_byte_data));
+					data.itemList.Add((t_item, t_id, t_byte_data));
 				}
 				while (pos < raw_data.Length);
 				return data;

@@ -66,15 +66,13 @@ namespace Consolidator.Core
         {
             // Looks up the item's index within its source kind, then asks for that item's text.
             int index = cfg.GetSourceID_Index(this);
-            string txt = cfg.GetSourceItem_Text(SOURCE, index);
-            return txt;
+            return cfg.GetSourceItem_Text(SOURCE, index);
         }
 
         public int GetDP(Configuration cfg)
         {
             int index = cfg.GetSourceID_Index(this);
-            int dp = cfg.GetSourceItem_DP(SOURCE, index);
-            return dp;
+            return cfg.GetSourceItem_DP(SOURCE, index);
         }
 
         public Units GetUnits(Configuration cfg)

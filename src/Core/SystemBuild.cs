@@ -191,8 +191,7 @@ namespace Consolidator.Core {
             // A mainboard ID (slot -1) or an empty position on the card falls back to a fresh
             // Item_NotFound, so the caller gets a non-null item with source None.
             if (slot < 0) return new Item_NotFound();
-            Item rtn = GetSlotCard(slot).GetItem(pos) ?? new Item_NotFound();
-            return rtn;
+            return GetSlotCard(slot).GetItem(pos) ?? new Item_NotFound();
         }
 
 
