@@ -85,7 +85,7 @@ namespace Consolidator.Core
 
             byteConfig[22] = (byte)(break_below_enabled ? 1 : 0);
 
-            BitConverter.GetBytes((float)break_below).CopyTo(byteConfig, 24);
+            BitConverter.GetBytes(break_below).CopyTo(byteConfig, 24);
 
             return byteConfig;
         }

@@ -143,10 +143,10 @@ namespace Consolidator.Core
 
             // BitConverter writes in the host's byte order, which is the same order ToSingle reads
             // with.
-            BitConverter.GetBytes((float)this.scale_in[0]).CopyTo(buffer, 20);
-            BitConverter.GetBytes((float)this.scale_in[1]).CopyTo(buffer, 24);
-            BitConverter.GetBytes((float)this.scale_out[0]).CopyTo(buffer, 28);
-            BitConverter.GetBytes((float)this.scale_out[1]).CopyTo(buffer, 32);
+            BitConverter.GetBytes(this.scale_in[0]).CopyTo(buffer, 20);
+            BitConverter.GetBytes(this.scale_in[1]).CopyTo(buffer, 24);
+            BitConverter.GetBytes(this.scale_out[0]).CopyTo(buffer, 28);
+            BitConverter.GetBytes(this.scale_out[1]).CopyTo(buffer, 32);
 
             buffer[36] = (byte)(this.slew_rate_enable ? 1 : 0);
             // Stored as a single byte, which can hold any index of slew_rates.
@@ -156,11 +156,11 @@ namespace Consolidator.Core
             buffer[40] = (byte)(this.underrange_enable ? 1 : 0);
             buffer[41] = (byte)(this.overrange_enable ? 1 : 0);
 
-            BitConverter.GetBytes((float)this.minimum).CopyTo(buffer, 44);
-            BitConverter.GetBytes((float)this.maximum).CopyTo(buffer, 48);
-            BitConverter.GetBytes((float)this.underrange).CopyTo(buffer, 52);
-            BitConverter.GetBytes((float)this.overrange).CopyTo(buffer, 56);
-            BitConverter.GetBytes((float)this.break_output).CopyTo(buffer, 60);
+            BitConverter.GetBytes(this.minimum).CopyTo(buffer, 44);
+            BitConverter.GetBytes(this.maximum).CopyTo(buffer, 48);
+            BitConverter.GetBytes(this.underrange).CopyTo(buffer, 52);
+            BitConverter.GetBytes(this.overrange).CopyTo(buffer, 56);
+            BitConverter.GetBytes(this.break_output).CopyTo(buffer, 60);
 
             return buffer;
         }

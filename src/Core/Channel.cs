@@ -69,7 +69,7 @@ namespace Consolidator.Core
         /// assigned.
         /// </summary>
         public Channel(Channel rhs)
-            : base(rhs as Configuration.SourceItem)
+            : base(rhs)
         {
             this.input_source = new SourceID(rhs.input_source);
             this.MyMath = rhs.MyMath.NewCopy();

@@ -117,7 +117,7 @@ namespace Consolidator.Core
 			resp[29] = (byte)decimals;
 			//user_function
 			resp[30] = (byte)user_function.func;
-			resp[31] = (byte)user_function.ext;
+			resp[31] = user_function.ext;
 			// break option
 			resp[32] = (byte)break_option;
 			// timeout enabled

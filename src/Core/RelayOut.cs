@@ -176,12 +176,12 @@ namespace Consolidator.Core
             // Each list must hold at most eight values to stay inside its 32-byte region.
             for (int i = 0; i < set_pt.Count; i++)
             {
-                BitConverter.GetBytes((float)set_pt[i]).CopyTo(ret, 36 + i * 4);
+                BitConverter.GetBytes(set_pt[i]).CopyTo(ret, 36 + i * 4);
             }
 
             for (int i = 0; i < reset_pt.Count; i++)
             {
-                BitConverter.GetBytes((float)reset_pt[i]).CopyTo(ret, 68 + i * 4);
+                BitConverter.GetBytes(reset_pt[i]).CopyTo(ret, 68 + i * 4);
             }
 
             // Only the set point count is stored, so the reader expects reset_pt to have the same

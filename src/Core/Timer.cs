@@ -107,12 +107,12 @@ namespace Consolidator.Core {
             rtn[18] = (byte)input_source.SOURCE;
             rtn[19] = input_source.ID;
 
-            BitConverter.GetBytes((float)preset_value).CopyTo(rtn, 20);
-            BitConverter.GetBytes((float)bg_percent_0).CopyTo(rtn, 24);
-            BitConverter.GetBytes((float)bg_percent_100).CopyTo(rtn, 28);
-            BitConverter.GetBytes((float)setpt_reset).CopyTo(rtn, 32);
-            BitConverter.GetBytes((float)setpt_start).CopyTo(rtn, 36);
-            BitConverter.GetBytes((float)setpt_stop).CopyTo(rtn, 40);
+            BitConverter.GetBytes(preset_value).CopyTo(rtn, 20);
+            BitConverter.GetBytes(bg_percent_0).CopyTo(rtn, 24);
+            BitConverter.GetBytes(bg_percent_100).CopyTo(rtn, 28);
+            BitConverter.GetBytes(setpt_reset).CopyTo(rtn, 32);
+            BitConverter.GetBytes(setpt_start).CopyTo(rtn, 36);
+            BitConverter.GetBytes(setpt_stop).CopyTo(rtn, 40);
 
             // Bytes 45 to 47 stay zero.
             rtn[44] = (byte)colors;

@@ -56,7 +56,7 @@ namespace Consolidator.Core {
             // per_units is not part of the record, so it keeps the default set by this(i).
             units = new(
                 (Units.Type)Convert.ToInt32(byteConfig[19]),
-                (int)         Convert.ToInt32(byteConfig[20])
+                Convert.ToInt32(byteConfig[20])
             );
             colors           = Convert.ToInt32(byteConfig[21]);
             decimals         = Convert.ToInt32(byteConfig[22]);
