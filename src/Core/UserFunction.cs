@@ -659,7 +659,7 @@ namespace Consolidator.Core
         {
             // Channel numbers run from 0 to 98. 99 and above, which includes the 254 and 255 ext
             // codes, are rejected before any lookup.
-            if (ch >= 99)
+            if (ch >= Configuration.ChannelCount_Max)
                 return false;
 
             Channel chan = cfg.GetChannel(ch);
@@ -678,7 +678,7 @@ namespace Consolidator.Core
 
             // Scans all 99 channel slots in order, so the result is ascending and skips empty
             // slots and channels with other math types.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
             {
                 Channel chan = cfg.GetChannel(i);
                 if (chan != null && chan.MyMath.Type == math)
@@ -693,7 +693,7 @@ namespace Consolidator.Core
         {
             // Becomes true as soon as any channel from 0 to 98 uses TARE math. The Reset Tare and
             // Tare rows both use this test.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                 if (test_MathCh(cfg, i, Math.TARE))
                     return true;
 
@@ -728,7 +728,7 @@ namespace Consolidator.Core
         private static bool test_Minimum(Configuration cfg, UserFunction.Func func)
         {
             // Same scan as test_Tare but for MINIMUM math. Only the Reset Minimum row uses it.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                 if (test_MathCh(cfg, i, Math.MINIMUM))
                     return true;
 
@@ -762,7 +762,7 @@ namespace Consolidator.Core
         private static bool test_Maximum(Configuration cfg, UserFunction.Func func)
         {
             // Same scan for MAXIMUM math, used only by the Reset Maximum row.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                 if (test_MathCh(cfg, i, Math.MAXIMUM))
                     return true;
 
@@ -795,7 +795,7 @@ namespace Consolidator.Core
         private static bool test_Duration(Configuration cfg, UserFunction.Func func)
         {
             // Same scan for DURATION math, used only by the Reset Duration row.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                 if (test_MathCh(cfg, i, Math.DURATION))
                     return true;
 
@@ -828,7 +828,7 @@ namespace Consolidator.Core
         private static bool test_Total_t(Configuration cfg, int t, bool resettable_only)
         {
             // Totals are numbered 0 to 31. Larger numbers, including the ext codes, fail.
-            if (t >= 32)
+            if (t >= Configuration.TotalCount_Max)
                 return false;
 
             Total total = cfg.GetTotal(t);
@@ -846,7 +846,7 @@ namespace Consolidator.Core
         {
             // Shared by Reset Total, Reset (Confirm) and Enter Total, which are offered only if at
             // least one total can be reset.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TotalCount_Max; i++)
                 if (test_Total_t(cfg, i, true))
                     return true;
 
@@ -858,7 +858,7 @@ namespace Consolidator.Core
         private static bool test_Total(Configuration cfg, UserFunction.Func func)
         {
             // Shared by Add To and Remove From, which also accept non-resettable totals.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TotalCount_Max; i++)
                 if (test_Total_t(cfg, i, false))
                     return true;
 
@@ -899,7 +899,7 @@ namespace Consolidator.Core
             // Lists only resettable totals, matching test_Total_R. For example, with totals 0, 1
             // and 2, where 1 is non-resettable, Reset Total gets [255, 0, 2] and Enter Total gets
             // [0, 2].
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TotalCount_Max; i++)
             {
                 Total total = cfg.GetTotal(i);
                 if (total != null && total.non_resettable == false)
@@ -917,7 +917,7 @@ namespace Consolidator.Core
             // include ALL.
             List<int> ret = new List<int>();
             
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TotalCount_Max; i++)
                 if (cfg.GetTotal(i) != null)
                     ret.Add(i);
 
@@ -940,7 +940,7 @@ namespace Consolidator.Core
         private static bool test_Timer_t(Configuration cfg, int t)
         {
             // Timers are numbered 0 to 31. Larger values, including the ext codes, fail.
-            if (t >= 32)
+            if (t >= Configuration.TimerCount_Max)
                 return false;
 
             if (cfg.GetTimer(t) != null)
@@ -954,7 +954,7 @@ namespace Consolidator.Core
         private static bool test_Timer(Configuration cfg, UserFunction.Func func)
         {
             // Shared by all twelve timer rows, which are offered as soon as one timer exists.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TimerCount_Max; i++)
                 if (test_Timer_t(cfg, i))
                     return true;
 
@@ -992,7 +992,7 @@ namespace Consolidator.Core
             // hold timer numbers only, so each such action names one timer.
             List<int> ret = new List<int>();
 
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TimerCount_Max; i++)
                 if (cfg.GetTimer(i) != null)
                     ret.Add(i);
 
@@ -1008,7 +1008,7 @@ namespace Consolidator.Core
             List<int> ret = new List<int>();
             ret.Add(USER_FUNCTION_EXT_ALL);
 
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TimerCount_Max; i++)
                 if (cfg.GetTimer(i) != null)
                     ret.Add(i);
 
@@ -1031,7 +1031,7 @@ namespace Consolidator.Core
         private static bool test_Alarm_Ack_n(Configuration cfg, int n)
         {
             // Alarms are numbered 0 to 63; 64 and above, including the ext codes, fail.
-            if (n >= 64)
+            if (n >= Configuration.AlarmCount_Max)
                 return false;
 
             Alarm alarm = cfg.GetAlarm(n);
@@ -1049,7 +1049,7 @@ namespace Consolidator.Core
         private static bool test_Alarm_Ack(Configuration cfg, UserFunction.Func func)
         {
             // Ack Alarm is offered as soon as one alarm qualifies under test_Alarm_Ack_n.
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Alarm_Ack_n(cfg, i))
                     return true;
 
@@ -1076,7 +1076,7 @@ namespace Consolidator.Core
             List<int> ret = new List<int>();
             ret.Add(USER_FUNCTION_EXT_ALL);
 
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if(test_Alarm_Ack_n(cfg, i))
                     ret.Add(i);
 
@@ -1101,7 +1101,7 @@ namespace Consolidator.Core
         private static bool test_Alarm_n(Configuration cfg, int n)
         {
             // Any existing alarm from 0 to 63 qualifies for reset, whatever its type.
-            if (n >= 64)
+            if (n >= Configuration.AlarmCount_Max)
                 return false;
 
             if (cfg.GetAlarm(n) != null)
@@ -1115,7 +1115,7 @@ namespace Consolidator.Core
         private static bool test_Alarm_Reset(Configuration cfg, UserFunction.Func func)
         {
             // Reset Alarm is offered as soon as any alarm exists.
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Alarm_n(cfg, i))
                     return true;
 
@@ -1142,7 +1142,7 @@ namespace Consolidator.Core
             List<int> ret = new List<int>();
             ret.Add(USER_FUNCTION_EXT_ALL);
 
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Alarm_n(cfg, i))
                     ret.Add(i);
 
@@ -1153,7 +1153,7 @@ namespace Consolidator.Core
 
         private static bool test_Alarm_SetPts_n(Configuration cfg, int n)
         {
-            if (n >= 64)
+            if (n >= Configuration.AlarmCount_Max)
                 return false;
 
             Alarm alarm = cfg.GetAlarm(n);
@@ -1181,7 +1181,7 @@ namespace Consolidator.Core
             if (!supports_press_hold_release)
                     return false;
 
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Alarm_SetPts_n(cfg, i))
                     return true;
 
@@ -1207,7 +1207,7 @@ namespace Consolidator.Core
             // No ALL entry; lists only the alarms that pass test_Alarm_SetPts_n.
             List<int> ret = new List<int>();
 
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Alarm_SetPts_n(cfg, i))
                     ret.Add(i);
 
@@ -1218,7 +1218,7 @@ namespace Consolidator.Core
 
         private static bool test_IntervalAlarm_n(Configuration cfg, int n)
         {
-            if (n >= 64)
+            if (n >= Configuration.AlarmCount_Max)
                 return false;
 
             Alarm alarm = cfg.GetAlarm(n);
@@ -1235,7 +1235,7 @@ namespace Consolidator.Core
         private static bool test_IntervalAlarm(Configuration cfg, UserFunction.Func func)
         {
             // All four interval rows are offered as soon as one interval alarm exists.
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_IntervalAlarm_n(cfg, i))
                     return true;
 
@@ -1263,7 +1263,7 @@ namespace Consolidator.Core
             // Interval alarm numbers only, in ascending order, with no ALL.
             List<int> ret = new List<int>();
 
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_IntervalAlarm_n(cfg, i))
                     ret.Add(i);
 
@@ -1391,22 +1391,22 @@ namespace Consolidator.Core
             switch (func)
             {
                 case Func.SCREEN_SHOW_SOURCE_CHANNEL:
-                    for (int i = 0; i < 99; i++)
+                    for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                         if (test_Channel(cfg, i))
                             return true;
                     return false;
                 case Func.SCREEN_SHOW_SOURCE_TOTAL:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TotalCount_Max; i++)
                         if (test_Total_t(cfg, i, false))
                             return true;
                     return false;
                 case Func.SCREEN_SHOW_SOURCE_TIMER:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TimerCount_Max; i++)
                         if (test_Timer_t(cfg, i))
                             return true;
                     return false;
                 case Func.SCREEN_SHOW_SOURCE_ALARM:
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                         if (test_Alarm(cfg, i))
                             return true;
                     return false;
@@ -1427,7 +1427,7 @@ namespace Consolidator.Core
                 case Func.SCREEN_SHOW_SOURCE_MODBUS:
                     // Modbus inputs are scanned over numbers 0 to 198, and Modbus outputs below
                     // over 0 to 63.
-                    for (int i = 0; i < 199; i++)
+                    for (int i = 0; i < Configuration.ModbusInCount_Max; i++)
                         if (test_ModbusIn(cfg, i))
                             return true;
                     return false;
@@ -1444,7 +1444,7 @@ namespace Consolidator.Core
                         return true;
                     return false;
                 case Func.SCREEN_SHOW_SOURCE_OUTPUT_MODBUS:
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Configuration.ModbusOutCount_Max; i++)
                         if (test_ModbusOut(cfg, i))
                             return true;
                     return false;
@@ -1467,22 +1467,22 @@ namespace Consolidator.Core
             switch (func)
             {
                 case Func.SCREEN_SHOW_SOURCE_CHANNEL:
-                    for (int i = 0; i < 99; i++)
+                    for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                         if (test_Channel(cfg, i))
                             index.Add(i);
                     break;
                 case Func.SCREEN_SHOW_SOURCE_TOTAL:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TotalCount_Max; i++)
                         if (test_Total_t(cfg, i, false))
                             index.Add(i);
                     break;
                 case Func.SCREEN_SHOW_SOURCE_TIMER:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TimerCount_Max; i++)
                         if (test_Timer_t(cfg, i))
                             index.Add(i);
                     break;
                 case Func.SCREEN_SHOW_SOURCE_ALARM:
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                         if (test_Alarm(cfg, i))
                             index.Add(i);
                     break;
@@ -1509,7 +1509,7 @@ namespace Consolidator.Core
                         index.Add(cfg.GetDigitalIn(i).GetSourceID().ID);
                     break;
                 case Func.SCREEN_SHOW_SOURCE_MODBUS:
-                    for (int i = 0; i < 199; i++)
+                    for (int i = 0; i < Configuration.ModbusInCount_Max; i++)
                         if (test_ModbusIn(cfg, i))
                             index.Add(i);
                     break;
@@ -1529,7 +1529,7 @@ namespace Consolidator.Core
                         index.Add(cfg.GetDigitalOut(i).GetSourceID().ID);
                     break;
                 case Func.SCREEN_SHOW_SOURCE_OUTPUT_MODBUS:
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Configuration.ModbusOutCount_Max; i++)
                         if (test_ModbusOut(cfg, i))
                             index.Add(i);
                     break;
@@ -1656,7 +1656,7 @@ namespace Consolidator.Core
         {
             // Modbus input numbers run from 0 to 198; larger values, including the ext codes,
             // fail.
-            if (n >= 199)
+            if (n >= Configuration.ModbusInCount_Max)
                 return false;
 
             if (cfg.GetModbusIn(n) != null)
@@ -1670,7 +1670,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Modbus(Configuration cfg, UserFunction.Func func)
         {
             // Offered as soon as one Modbus input from 0 to 198 exists.
-            for (int i = 0; i < 199; i++)
+            for (int i = 0; i < Configuration.ModbusInCount_Max; i++)
                 if (test_Simulate_Modbus_n(cfg, i))
                     return true;
 
@@ -1693,7 +1693,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Channel_n(Configuration cfg, int n)
         {
             // Channel numbers run from 0 to 98; larger values fail.
-            if (n >= 99)
+            if (n >= Configuration.ChannelCount_Max)
                 return false;
 
             if (cfg.GetChannel(n) != null)
@@ -1707,7 +1707,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Channel(Configuration cfg, UserFunction.Func func)
         {
             // Offered as soon as one channel exists.
-            for (int i = 0; i < 99; i++)
+            for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                 if (test_Simulate_Channel_n(cfg, i))
                     return true;
 
@@ -1731,7 +1731,7 @@ namespace Consolidator.Core
         {
             // Total numbers run from 0 to 31. Unlike the reset tests, non-resettable totals count
             // here too.
-            if (n >= 32)
+            if (n >= Configuration.TotalCount_Max)
                 return false;
 
             if (cfg.GetTotal(n) != null)
@@ -1745,7 +1745,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Total(Configuration cfg, UserFunction.Func func)
         {
             // Offered as soon as one total exists.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TotalCount_Max; i++)
                 if (test_Simulate_Total_n(cfg, i))
                     return true;
 
@@ -1768,7 +1768,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Timer_n(Configuration cfg, int n)
         {
             // Timer numbers run from 0 to 31; larger values fail.
-            if (n >= 32)
+            if (n >= Configuration.TimerCount_Max)
                 return false;
 
             if (cfg.GetTimer(n) != null)
@@ -1782,7 +1782,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Timer(Configuration cfg, UserFunction.Func func)
         {
             // Offered as soon as one timer exists.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Configuration.TimerCount_Max; i++)
                 if (test_Simulate_Timer_n(cfg, i))
                     return true;
 
@@ -1805,7 +1805,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Alarm_n(Configuration cfg, int n)
         {
             // Alarm numbers run from 0 to 63; larger values fail.
-            if (n >= 64)
+            if (n >= Configuration.AlarmCount_Max)
                 return false;
 
             if (cfg.GetAlarm(n) != null)
@@ -1819,7 +1819,7 @@ namespace Consolidator.Core
         private static bool test_Simulate_Alarm(Configuration cfg, UserFunction.Func func)
         {
             // Offered as soon as one alarm exists.
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                 if (test_Simulate_Alarm_n(cfg, i))
                     return true;
 
@@ -1865,27 +1865,27 @@ namespace Consolidator.Core
                             index.Add(cfg.GetDigitalIn(i).GetSourceID().ID);
                     break;
                 case Func.SIMULATE_SOURCE_MODBUS:
-                    for (int i = 0; i < 199; i++)
+                    for (int i = 0; i < Configuration.ModbusInCount_Max; i++)
                         if (test_ModbusIn(cfg, i))
                             index.Add(i);
                     break;
                 case Func.SIMULATE_SOURCE_CHANNEL:
-                    for (int i = 0; i < 99; i++)
+                    for (int i = 0; i < Configuration.ChannelCount_Max; i++)
                         if (test_Channel(cfg, i))
                             index.Add(i);
                     break;
                 case Func.SIMULATE_SOURCE_TOTAL:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TotalCount_Max; i++)
                         if (test_Total_t(cfg, i, false))
                             index.Add(i);
                     break;
                 case Func.SIMULATE_SOURCE_TIMER:
-                    for (int i = 0; i < 32; i++)
+                    for (int i = 0; i < Configuration.TimerCount_Max; i++)
                         if (test_Timer_t(cfg, i))
                             index.Add(i);
                     break;
                 case Func.SIMULATE_SOURCE_ALARM:
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Configuration.AlarmCount_Max; i++)
                         if (test_Alarm(cfg, i))
                             index.Add(i);
                     break;
