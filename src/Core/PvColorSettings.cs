@@ -42,7 +42,7 @@ namespace Consolidator.Core
                 color_order[i] = byteConfig[12 - 8 + i];
                 // Colour record i is the 14 bytes starting at 24 + 14*i; for example, i = 1 reads
                 // bytes 38 to 51. Every slot gets a PvColor, including slots past color_count.
-                byte[] pvColorOctet = byteConfig.Skip(32 - 8 + 14 * i).Take(14).ToArray();
+                byte[] pvColorOctet = byteConfig.Skip(32 - 8 + PvColor.PvColorElementSize * i).Take(PvColor.PvColorElementSize).ToArray();
                 colors[i] = new PvColor(pvColorOctet);
             }
         }
@@ -56,7 +56,7 @@ namespace Consolidator.Core
                 result[12 - 8 + i] = (byte)color_order[i];
                 // A null slot leaves its 14 bytes as zeros.
                 if (colors[i] != null)
-                    colors[i].GetByteConfig().CopyTo(result, 32 - 8 + 14 * i);
+                    colors[i].GetByteConfig().CopyTo(result, 32 - 8 + PvColor.PvColorElementSize * i);
             }
             return result;
         }

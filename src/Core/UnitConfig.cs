@@ -337,7 +337,7 @@ namespace Consolidator.Core
                     // Setting bit 7 keys custom slot 3 as 131. The built-in lists hold at most 19
                     // entries and the slots number at most 30, so custom keys never collide with
                     // built-in keys.
-                    pickStrings.Add(i | 0b10000000, custom_units[i].tag);
+                    pickStrings.Add(i | (int)Units.Pick_Masks.CUSTOM, custom_units[i].tag);
                 }
             }
             return pickStrings;
