@@ -135,7 +135,7 @@ namespace Consolidator.Core
         public Alarm(int i, byte[] byteConfig) : this(i)
         {
             // Reads the tag from the first 16 bytes and cuts it at the first zero byte.
-            tag = Encoding.UTF8.GetString(byteConfig, 0, MultiSourceCount_Max);
+            tag = Encoding.UTF8.GetString(byteConfig, 0, TagLength + 1);
             tag = tag.Split('\0')[0];
 
             // A stored 1 gives SINGLE and a stored 6 gives DAY_TIME; 0 maps to UNKNOWN, which
