@@ -42,8 +42,8 @@ namespace Consolidator.Core
                 color_order[i] = byteConfig[12 - 8 + i];
                 // Colour record i is the 14 bytes starting at 24 + 14*i; for example, i = 1 reads
                 // bytes 38 to 51. Every slot gets a PvColor, including slots past color_count.
-                byte[] pvColorOctet = byteConfig.Skip(32 - 8 + PvColor.PvColorElementSize * i).Take(PvColor.PvColorElementSize).ToArray();
-                colors[i] = new PvColor(pvColorOctet);
+                byte[] pvColorConfig = byteConfig.Skip(32 - 8 + PvColor.PvColorElementSize * i).Take(PvColor.PvColorElementSize).ToArray();
+                colors[i] = new PvColor(pvColorConfig);
             }
         }
         public byte[] GetByteConfig()
