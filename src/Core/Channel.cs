@@ -670,13 +670,13 @@ namespace Consolidator.Core
                     break;
 
                 case Math.SCALE_SQRT:
-                    Math_Sqroot hm = (Math_Sqroot)MyMath;
-                    BitConverter.GetBytes(hm.Input[0]).CopyTo(byteConfig, TagLength+25);
-                    BitConverter.GetBytes(hm.Input[1]).CopyTo(byteConfig, TagLength+33);
-                    BitConverter.GetBytes(hm.Output[0]).CopyTo(byteConfig, TagLength+41);
-                    BitConverter.GetBytes(hm.Output[1]).CopyTo(byteConfig, TagLength+49);
-                    byteConfig[TagLength+57] = (byte)(hm.CutoffEnable ? 1 : 0);
-                    BitConverter.GetBytes(hm.Cutoff).CopyTo(byteConfig, TagLength+65);
+                    Math_Sqroot sqrtm = (Math_Sqroot)MyMath;
+                    BitConverter.GetBytes(sqrtm.Input[0]).CopyTo(byteConfig, TagLength+25);
+                    BitConverter.GetBytes(sqrtm.Input[1]).CopyTo(byteConfig, TagLength+33);
+                    BitConverter.GetBytes(sqrtm.Output[0]).CopyTo(byteConfig, TagLength+41);
+                    BitConverter.GetBytes(sqrtm.Output[1]).CopyTo(byteConfig, TagLength+49);
+                    byteConfig[TagLength+57] = (byte)(sqrtm.CutoffEnable ? 1 : 0);
+                    BitConverter.GetBytes(sqrtm.Cutoff).CopyTo(byteConfig, TagLength+65);
                     break;
 
                 case Math.SCALE_PROGEXP:
@@ -776,41 +776,41 @@ namespace Consolidator.Core
                     break;
 
                 case Math.DIVIDE:
-                    Math_Divide vm = (Math_Divide)MyMath;
-                    byteConfig[TagLength+25] = (byte)vm.Dividend.SOURCE;
-                    byteConfig[TagLength+26] = vm.Dividend.ID;
-                    byteConfig[TagLength+27] = (byte)vm.Divisor.SOURCE;
-                    byteConfig[TagLength+28] = vm.Divisor.ID;
+                    Math_Divide divm = (Math_Divide)MyMath;
+                    byteConfig[TagLength+25] = (byte)divm.Dividend.SOURCE;
+                    byteConfig[TagLength+26] = divm.Dividend.ID;
+                    byteConfig[TagLength+27] = (byte)divm.Divisor.SOURCE;
+                    byteConfig[TagLength+28] = divm.Divisor.ID;
                     break;
 
                 case Math.GREATEST:
-                    Math_Greatest wvm = (Math_Greatest)MyMath;
+                    Math_Greatest greatm = (Math_Greatest)MyMath;
                     // Same layout as AVERAGE: IDs from 41, count at 141, Arbiter at 142.
-                    if (wvm.SourceIDs.Count > 0)
+                    if (greatm.SourceIDs.Count > 0)
                     {
-                        byteConfig[TagLength+25] = (byte)wvm.SourceIDs[0].SOURCE;
+                        byteConfig[TagLength+25] = (byte)greatm.SourceIDs[0].SOURCE;
                     }
-                    for (int i = 0; i < wvm.SourceIDs.Count; i++)
+                    for (int i = 0; i < greatm.SourceIDs.Count; i++)
                     {
-                        byteConfig[TagLength+26+i] = wvm.SourceIDs[i].ID;
+                        byteConfig[TagLength+26+i] = greatm.SourceIDs[i].ID;
                     }
-                    byteConfig[TagLength+126] = (byte)(wvm.SourceIDs.Count);
-                    byteConfig[TagLength+127] = (byte)(wvm.Arbiter ? 1 : 0);
+                    byteConfig[TagLength+126] = (byte)(greatm.SourceIDs.Count);
+                    byteConfig[TagLength+127] = (byte)(greatm.Arbiter ? 1 : 0);
                     break;
 
                 case Math.LEAST:
-                    Math_Least xm = (Math_Least)MyMath;
+                    Math_Least leastm = (Math_Least)MyMath;
                     // Same layout as GREATEST.
-                    if (xm.SourceIDs.Count > 0)
+                    if (leastm.SourceIDs.Count > 0)
                     {
-                        byteConfig[TagLength+25] = (byte)xm.SourceIDs[0].SOURCE;
+                        byteConfig[TagLength+25] = (byte)leastm.SourceIDs[0].SOURCE;
                     }
-                    for (int i = 0; i < xm.SourceIDs.Count; i++)
+                    for (int i = 0; i < leastm.SourceIDs.Count; i++)
                     {
-                        byteConfig[TagLength+26+i] = xm.SourceIDs[i].ID;
+                        byteConfig[TagLength+26+i] = leastm.SourceIDs[i].ID;
                     }
-                    byteConfig[TagLength+126] = (byte)(xm.SourceIDs.Count);
-                    byteConfig[TagLength+127] = (byte)(xm.Arbiter ? 1 : 0);
+                    byteConfig[TagLength+126] = (byte)(leastm.SourceIDs.Count);
+                    byteConfig[TagLength+127] = (byte)(leastm.Arbiter ? 1 : 0);
                     break;
 
                 case Math.PCT_EFFICIENCY:
