@@ -2060,8 +2060,7 @@ namespace Consolidator.Core
         private static List<int> init_Datalog(Configuration cfg, UserFunction.Func func)
         {
             // Empty list: no targets are listed for Log Entry.
-            List<int> ret = new List<int>();
-            return ret;
+            return new List<int>();
         }
 
         //*********************************************************************************************************
@@ -2069,8 +2068,7 @@ namespace Consolidator.Core
         private static List<int> init_Datalog_SS(Configuration cfg, UserFunction.Func func)
         {
             // Empty list: no targets are listed for the data log Start / Stop row.
-            List<int> ret = new List<int>();
-            return ret;
+            return new List<int>();
         }
 
         //*********************************************************************************************************
