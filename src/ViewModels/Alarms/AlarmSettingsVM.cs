@@ -620,7 +620,7 @@ namespace Consolidator.ViewModels.Alarms
 
             if (alarm.alarm_type == Alarm.Type.MULTISOURCE)
             {
-                if (alarm.sources.Count >= 16)
+                if (alarm.sources.Count >= Alarm.MultiSourceCount_Max)
                     return;
 
                 sources = new[] {
@@ -833,7 +833,7 @@ namespace Consolidator.ViewModels.Alarms
             get
             {
                 if (alarm.alarm_type == Alarm.Type.MULTISOURCE)
-                    return alarm.sources.Count < 16;
+                    return alarm.sources.Count < Alarm.MultiSourceCount_Max;
 
                 int count = cfg.GetAlarms_Used().Count;
                 if (!IsNew)
