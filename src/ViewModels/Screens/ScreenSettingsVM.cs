@@ -809,7 +809,7 @@ namespace Consolidator.ViewModels.Screens
             // Delete needs at least one screen; New and Copy are off once the configuration holds
             // 20 screens.
             IsDeleteEnabled = (cfg.GetScreenCount() != 0);
-            IsNewEnabled = (cfg.GetScreenCount() != 20);
+            IsNewEnabled = (cfg.GetScreenCount() != Configuration.ScreenCount_Max);
             IsCopyEnabled = IsNewEnabled;
 
             OnPropertyChanged(nameof(IsDeleteEnabled));
@@ -823,7 +823,7 @@ namespace Consolidator.ViewModels.Screens
         protected override void OnNewCommand()
         {
             // The 20 screen limit is checked again here.
-            if (cfg.GetScreenCount() >= 20)
+            if (cfg.GetScreenCount() >= Configuration.ScreenCount_Max)
             {
                 return;
             }
@@ -851,7 +851,7 @@ namespace Consolidator.ViewModels.Screens
         protected override void OnCopyCommand()
         {
             // Copy needs an existing screen to copy and room for one more.
-            if (cfg.GetScreenCount() <= 0 || cfg.GetScreenCount() >= 20)
+            if (cfg.GetScreenCount() <= 0 || cfg.GetScreenCount() >= Configuration.ScreenCount_Max)
             {
                 return;
             }

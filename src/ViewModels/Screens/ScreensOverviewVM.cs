@@ -70,7 +70,7 @@ namespace Consolidator.ViewModels.Screens
         private void UpdateButtons()
         {
             // New is offered only while fewer than 20 screens exist.
-            IsNewEnabled = (configVM.Config.GetScreenCount() < 20);
+            IsNewEnabled = (configVM.Config.GetScreenCount() < Core.Configuration.ScreenCount_Max);
             OnPropertyChanged(nameof(IsNewEnabled));
         }
 
@@ -79,7 +79,7 @@ namespace Consolidator.ViewModels.Screens
         /// </summary>
         protected override void OnNewCommand()
         {
-            if (configVM.Config.GetScreenCount() >= 20)
+            if (configVM.Config.GetScreenCount() >= Core.Configuration.ScreenCount_Max)
             {
                 return;
             }
