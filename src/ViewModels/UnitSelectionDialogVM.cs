@@ -137,7 +137,7 @@ namespace Consolidator.ViewModels
             Units.Type active = units.type;
             // A NONE type whose pick has bit 128 set is a custom unit, so the CUSTOM row is
             // selected. Example: type NONE with pick 130 selects CUSTOM.
-            if(active == Units.Type.NONE && (units.pick & 128) > 0)
+            if(active == Units.Type.NONE && (units.pick & (int)Units.Pick_Masks.CUSTOM) > 0)
             {
                 active = Units.Type.CUSTOM;
             }
@@ -203,12 +203,12 @@ namespace Consolidator.ViewModels
             }
             // Custom units use slots 0 to 29; each one of this type is added with pick slot | 128.
             // Example: four built-in picks plus a match in slot 2 give picks [0,1,2,3,130].
-            for (int i = 0; i < 30; i++)
+            for (int i = 0; i < UnitConfig.CU_COUNT_MAX; i++)
             {
                 CustomUnit custom = cfg_units.GetCustomUnit(i);
                 if (custom != null && custom.type == type)
                 {
-                    unit_picks.Add(i | 128);
+                    unit_picks.Add(i | (int)Units.Pick_Masks.CUSTOM);
                     lb_picks.Add(custom.tag);
                 }
             }
@@ -304,7 +304,7 @@ namespace Consolidator.ViewModels
                 if (sel_units.type == Units.Type.LOGIC)
                 {
                     sel_per_units.type = Units.Type.LOGIC;
-                    if(sel_units.pick == sel_per_units.pick && unit_picks[I] < 128)
+                    if(sel_units.pick == sel_per_units.pick && unit_picks[I] < (int)Units.Pick_Masks.CUSTOM)
                     {
                         sel_per_units.pick = unit_picks[I];
                         txt_per_units = cfg.GetUnitString(sel_per_units, true);
