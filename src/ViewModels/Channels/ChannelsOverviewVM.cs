@@ -34,8 +34,7 @@ namespace Consolidator.ViewModels.Channels
         /// </summary>
         public void RefreshChildren()
         {
-            var bindList = new ObservableCollection<NavPageView>(LoadChannels());
-            ChildPages = bindList;
+            ChildPages = new ObservableCollection<NavPageView>(LoadChannels());
             OnPropertyChanged("ChildPages");
             UpdateButtons();
         }

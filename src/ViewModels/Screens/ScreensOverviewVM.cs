@@ -113,8 +113,7 @@ namespace Consolidator.ViewModels.Screens
             // has index i.
             for (int i = 0; i < configVM.Config.GetScreenCount(); i++)
             {
-                ScreenSettingsVM screen_settings = new ScreenSettingsVM(configVM, configVM.Config.GetScreen(i), i);
-                yield return screen_settings;
+                yield return new ScreenSettingsVM(configVM, configVM.Config.GetScreen(i), i);
             }
         }
     }

@@ -70,8 +70,7 @@ namespace Consolidator.ViewModels.Timers
 
             foreach (int i in used_timers)
             {
-                TimerSettingsVM vm = new TimerSettingsVM(configVM, configVM.Config.GetTimer(i), i);
-                yield return vm;
+                yield return new TimerSettingsVM(configVM, configVM.Config.GetTimer(i), i);
             }
         }
     }
