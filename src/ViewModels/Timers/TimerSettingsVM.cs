@@ -494,9 +494,7 @@ namespace Consolidator.ViewModels.Timers
                 int minutes = remaining / 60;
                 int seconds = remaining % 60;
 
-                string output = string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
-
-                return output;
+                return string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
             }
         }
 
@@ -510,9 +508,7 @@ namespace Consolidator.ViewModels.Timers
                 int minutes = remaining / 60;
                 int seconds = remaining % 60;
 
-                string output = string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
-
-                return output;
+                return string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
             }
         }
         public string CountDownTimeString
@@ -525,9 +521,7 @@ namespace Consolidator.ViewModels.Timers
                 int minutes = remaining / 60;
                 int seconds = remaining % 60;
 
-                string output = string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
-
-                return output;
+                return string.Format("{0:#00}:{1:#00}:{2:#00}", hours, minutes, seconds);
             }
         }
         private ICommand _openTimeDialogCommand;
