@@ -1264,9 +1264,8 @@ namespace Consolidator.ViewModels.Alarms
             dialog.ShowDialog();
             if (dialog.DialogResult == true)
             {
-                var color_selected = dialog.selectedColorIndex;
                 //  For "Default" is 0, otherwise +1
-                alarm.colors = color_selected;
+                alarm.colors = dialog.selectedColorIndex;
                 UpdateColor();
                 OnPropertyChanged(nameof(ColorName));
                 OnPropertyChanged(nameof(TextColor));

@@ -635,8 +635,7 @@ namespace Consolidator.ViewModels.Channels
             dialog.ShowDialog();
             if (dialog.DialogResult == true)
             {
-                int selectedIndex = dialog.selectedColorIndex;
-                this.channel.colors = selectedIndex;
+                this.channel.colors = dialog.selectedColorIndex;
                 UpdateColor();
                 OnPropertyChanged("ColorName");
                 OnPropertyChanged("TextColor");
