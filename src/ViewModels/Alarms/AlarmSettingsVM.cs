@@ -1141,11 +1141,11 @@ namespace Consolidator.ViewModels.Alarms
         {
             get
             {
-                var X = IntervalSeconds;
-                var hours = X / 3600;
-                var sum_1 = X % 3600;
-                var minutes = sum_1 / 60;
-                var seconds = sum_1 % 60;
+                var time = IntervalSeconds;
+                var hours = time / 3600;
+                var remaining = time % 3600;
+                var minutes = remaining / 60;
+                var seconds = remaining % 60;
                 return $"{hours:#00}:{minutes:#00}:{seconds:#00}";
             }
         }
