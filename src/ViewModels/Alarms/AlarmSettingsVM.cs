@@ -1183,8 +1183,8 @@ namespace Consolidator.ViewModels.Alarms
         /// </summary>
         private void OnTimeButtonPressed(object param)
         {
-            var X = int.Parse((string)param);
-            switch (X)
+            var key = int.Parse((string)param);
+            switch (key)
             {
                 case 1:
                     SetHour++; break;
