@@ -616,7 +616,7 @@ namespace Consolidator.ViewModels.Alarms
         public void InsertSource()
         {
             Source[] sources = null;
-            SourceID exclude = null;
+            SourceID selected = null;
 
             if (alarm.alarm_type == Alarm.Type.MULTISOURCE)
             {
@@ -644,8 +644,8 @@ namespace Consolidator.ViewModels.Alarms
             // SelectSource fills with the current source.
             int index = SelectedSourceIndex;
             if (index >= 0 && index < alarm.sources.Count)
-                exclude = alarm.sources[index].Item1;
-            var vm = new SourceSelectionDialogVM(cfg, sources, null, exclude, null, null, sources_exclude.ToArray());
+                selected = alarm.sources[index].Item1;
+            var vm = new SourceSelectionDialogVM(cfg, sources, null, selected, null, null, sources_exclude.ToArray());
             var dialog = new Views.SourceSelectionDialog(vm) { Owner = System.Windows.Application.Current.MainWindow };
 
             dialog.ShowDialog();
