@@ -721,18 +721,18 @@ namespace Consolidator.ViewModels.Timers
                 }
 
 
-                int old;
+                int next_index;
                 // With used {0, 2, 5}, deleting 5 (the last entry) gives position 1, where timer 2
                 // stays. Deleting 2 gives position 1, where timer 5 moves once 2 is gone.
                 if (index == used_timers[last])
                 {
-                    old = last - 1;
+                    next_index = last - 1;
                 }
                 else
                 {
-                    old = local_index; // the next index up will shift down, so no -1 necessary...
+                    next_index = local_index; // the next index up will shift down, so no -1 necessary...
                 }
-                configVM.OnDeleteTimer(index, old, false);
+                configVM.OnDeleteTimer(index, next_index, false);
             }
         }
        
