@@ -162,11 +162,11 @@ namespace Consolidator.ViewModels.Channels.Functions
 
     private void NewTimeDialog(object param)
     {
-      string output = (string)param;
+      string parameter = (string)param;
       int key;
       try
       {
-        key = Int32.Parse(output);
+        key = Int32.Parse(parameter);
       }
       catch(Exception)
       {
@@ -226,11 +226,11 @@ namespace Consolidator.ViewModels.Channels.Functions
     /// </summary>
     private void NewUserFunctionDialog(object param)
     {
-      string output = (string)param;
+      string parameter = (string)param;
       int key;
       try
       {
-        key = Int32.Parse(output);
+        key = Int32.Parse(parameter);
       }
       catch(Exception)
       {
