@@ -317,7 +317,7 @@ namespace Consolidator
                 // Cancelling the dialog returns without sending anything to the device.
                 if (dlg.DialogResult == true)
                 {
-                    CommServices.currentDevice_Hid.AuthenticatePassword((UInt16)dlg.PWDataVM.ValidationPassword);
+                    CommServices.currentDevice_Hid.AuthenticatePassword(dlg.PWDataVM.ValidationPassword);
 
                     HWStatus = HardwareStatus.Reading;
 
