@@ -49,7 +49,7 @@ namespace Consolidator.ViewModels.Systems
 
         IEnumerable<CardSelectVM> LoadAllCards(ICommand cardCommand)
         {
-            for (var i = 0; i < 7; i++)
+            for (var i = 0; i < SystemBuild.SlotCount; i++)
             {
                 yield return new CardSelectVM(i, _config, cardCommand);
             }
