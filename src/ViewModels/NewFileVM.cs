@@ -202,19 +202,19 @@ namespace Consolidator.ViewModels
 
             if (numPulse > 0)
             {
-                currentModelNumberForming += string.Format("-{0}PI", numPulse * 4);
+                currentModelNumberForming += string.Format("-{0}PI", numPulse * Core.SystemBuild.Card.PulseInChannelCount);
             }
             if (numAnalog > 0)
             {
-                currentModelNumberForming += string.Format("-{0}AI", numAnalog * 4);
+                currentModelNumberForming += string.Format("-{0}AI", numAnalog * Core.SystemBuild.Card.AnalogInChannelCount);
             }
             if (numAnalogOut > 0)
             {
-                currentModelNumberForming += string.Format("-{0}AO", numAnalogOut * 5);
+                currentModelNumberForming += string.Format("-{0}AO", numAnalogOut * Core.SystemBuild.Card.AnalogOutChannelCount);
             }
             if (numRelayOut > 0)
             {
-                currentModelNumberForming += string.Format("-{0}RY", numRelayOut * 5);
+                currentModelNumberForming += string.Format("-{0}RY", numRelayOut * Core.SystemBuild.Card.RelayOutChannelCount);
             }
 
             _modelNumber = currentModelNumberForming;
