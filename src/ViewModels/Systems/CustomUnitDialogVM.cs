@@ -213,7 +213,7 @@ namespace Consolidator.ViewModels.Systems
     {
         public CustomUnit CUnit { get; }
         public int Index { get; }
-        public int TagLength => 8;          //Used for autolimit of textbox 
+        public int TagLength => CustomUnit.TagLength;          //Used for autolimit of textbox 
         public string Name
         {
             get => CUnit.tag;

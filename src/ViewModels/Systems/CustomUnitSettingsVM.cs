@@ -86,7 +86,7 @@ namespace Consolidator.ViewModels.Systems
             CustomUnitVMs.Clear();
 
             // will go through all 30 and items marked to be deleted will be thrown away
-            for ( int i = 0; i < 30; i++)
+            for ( int i = 0; i < UnitConfig.CU_COUNT_MAX; i++)
             {
                 if (_unitConfig.custom_units[i] != null)
                 {
@@ -176,7 +176,7 @@ namespace Consolidator.ViewModels.Systems
             get
             {
                 // 30 matches the number of slots CreateAllVMs walks.
-                return _unitConfig.CustomUnitCount < 30;
+                return _unitConfig.CustomUnitCount < UnitConfig.CU_COUNT_MAX;
             }
         }
         public bool CanDeleteCustomUnit
