@@ -127,7 +127,7 @@ namespace Consolidator.ViewModels.Outputs
                 // first candidate if there is none before it. With alt_relays [1, 4, 6] and index
                 // 3 it stops at 4 and uses relay 1; if no candidate is above the index,
                 // alternation_ID stays 0.
-                if (relayOut.input_source.SOURCE == 0 && relayOut.input_source.ID == 3)
+                if (relayOut.input_source.SOURCE == Source.None && relayOut.input_source.ID == 3)
                 {
                     for (int cnt = 0; cnt < alt_relays.Count; cnt++)
                     {
@@ -189,7 +189,7 @@ namespace Consolidator.ViewModels.Outputs
         /// For SOURCE 0 the ID indexes RelayOut.Other_Strings directly, so it must lie within that
         /// array; other sources take their text from the configuration.
         /// </summary>
-        public string InputText => relayOut.input_source.SOURCE == 0 ? RelayOut.Other_Strings[relayOut.input_source.ID] : relayOut.input_source.GetText(cfg);
+        public string InputText => relayOut.input_source.SOURCE == Source.None ? RelayOut.Other_Strings[relayOut.input_source.ID] : relayOut.input_source.GetText(cfg);
         /// <summary>
         /// A relay takes part in alternation when alternation_ID equals its own ID; turning the
         /// option off writes 0. This decides which relays UpdateAltRelayList offers as partners, so
@@ -733,7 +733,7 @@ namespace Consolidator.ViewModels.Outputs
             for (int ix = 0; ix < relay_count; ix++)
             {
                 RelayOut out_relay = cfg.GetRelayOut(ix);
-                if (out_relay.input_source.SOURCE != 0 && out_relay.alternation_ID == out_relay.ID && out_relay.ID != relayOut.ID)
+                if (out_relay.input_source.SOURCE != Source.None && out_relay.alternation_ID == out_relay.ID && out_relay.ID != relayOut.ID)
                 {
                     alt_relays.Add(ix);
                 }
