@@ -542,8 +542,7 @@ namespace Consolidator.ViewModels.Inputs
                 int rest = (int)sec % 3600;
                 int min = rest / 60;
                 int s = rest % 60;
-                string ret_str = string.Format("{0:#00}:{1:#00}:{2:#00}", hr, min, s);
-                return ret_str;
+                return string.Format("{0:#00}:{1:#00}:{2:#00}", hr, min, s);
             }
         }
 

@@ -38,8 +38,7 @@ namespace Consolidator.ViewModels.Outputs
         {
             for (int i = 0; i < _config.GetSystemBuild().GetAnalogOutCount(); i++)
             {
-                AnalogOutputSettingsVM AnalogOut = new AnalogOutputSettingsVM(_config.GetSystemBuild().GetAnalogOut(i), i, _config);
-                yield return AnalogOut;
+                yield return new AnalogOutputSettingsVM(_config.GetSystemBuild().GetAnalogOut(i), i, _config);
             }
             yield break;
         }

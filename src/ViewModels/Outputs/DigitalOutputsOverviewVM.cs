@@ -37,8 +37,7 @@ namespace Consolidator.ViewModels.Outputs
         {
             for (int i = 0; i < _config.GetDigitalOutCount(); i++)
             {
-                DigitalOutputSettingsVM DigitalOut = new DigitalOutputSettingsVM(_config, _config.GetSystemBuild().GetDigitalOut(i), i);
-                yield return DigitalOut;
+                yield return new DigitalOutputSettingsVM(_config, _config.GetSystemBuild().GetDigitalOut(i), i);
             }
             yield break;
         }

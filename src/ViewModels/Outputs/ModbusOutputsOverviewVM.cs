@@ -70,8 +70,7 @@ namespace Consolidator.ViewModels.Outputs
             List<int> used_mbOuts = _config.GetModbusOut_Used();
             for (int i = 0; i < used_mbOuts.Count; i++)
             {
-                ModbusOutputSettingsVM modbusOut = new ModbusOutputSettingsVM(_configVM, _config.GetModbusOut(used_mbOuts[i]), used_mbOuts[i]);
-                yield return modbusOut;
+                yield return new ModbusOutputSettingsVM(_configVM, _config.GetModbusOut(used_mbOuts[i]), used_mbOuts[i]);
             }
             yield break;
         }
