@@ -368,9 +368,9 @@ namespace Consolidator.ViewModels.Inputs
 
             available_mbIns = _config.GetModbusIn_Unused();
 
-            foreach (int availModbusOut in available_mbIns)
+            foreach (int availModbusIn in available_mbIns)
             {
-                MBNumbersWithCaptions.Add(string.Format("{0}.", availModbusOut + 1), availModbusOut);
+                MBNumbersWithCaptions.Add(string.Format("{0}.", availModbusIn + 1), availModbusIn);
             }
             if (try_i != 0 && available_mbIns.Exists(e => e == try_i))
                 Index = try_i;
