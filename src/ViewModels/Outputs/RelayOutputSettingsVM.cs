@@ -558,15 +558,15 @@ namespace Consolidator.ViewModels.Outputs
             if (SelectedIndex < 0)
                 index = Items.Count;
             // Create the dialog window 
-            RelayOutItemDialog analogOutItemDialog = new RelayOutItemDialog(0.0F, 0.0F)
+            RelayOutItemDialog relayOutItemDialog = new RelayOutItemDialog(0.0F, 0.0F)
             {
                 Owner = Application.Current.MainWindow
             };
-            analogOutItemDialog.ShowDialog();
+            relayOutItemDialog.ShowDialog();
 
-            if (analogOutItemDialog.DialogResult == true)
+            if (relayOutItemDialog.DialogResult == true)
             {
-                InsertItem(index, analogOutItemDialog.SetPt, analogOutItemDialog.ResetPt);
+                InsertItem(index, relayOutItemDialog.SetPt, relayOutItemDialog.ResetPt);
             }
         }
         /// <summary>
@@ -660,15 +660,15 @@ namespace Consolidator.ViewModels.Outputs
             if (SelectedIndex >= 0)
             {
                 // Create the dialog window 
-                RelayOutItemDialog analogOutItemDialog = new RelayOutItemDialog(relayOut.set_pt[SelectedIndex], relayOut.reset_pt[SelectedIndex])
+                RelayOutItemDialog relayOutItemDialog = new RelayOutItemDialog(relayOut.set_pt[SelectedIndex], relayOut.reset_pt[SelectedIndex])
                 {
                     Owner = Application.Current.MainWindow
                 };
-                analogOutItemDialog.ShowDialog();
+                relayOutItemDialog.ShowDialog();
                 // Process data entered by user if dialog box is accepted
-                if (analogOutItemDialog.DialogResult == true)
+                if (relayOutItemDialog.DialogResult == true)
                 {
-                    UpdateItem(analogOutItemDialog.SetPt, analogOutItemDialog.ResetPt);
+                    UpdateItem(relayOutItemDialog.SetPt, relayOutItemDialog.ResetPt);
                 }
             }
         }
