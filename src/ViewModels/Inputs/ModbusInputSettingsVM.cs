@@ -174,7 +174,7 @@ namespace Consolidator.ViewModels.Inputs
             OnPropertyChanged("UnitsText");
             OnPropertyChanged("UnitsDescriptionText");
             OnPropertyChanged("IsLogic");
-            OnPropertyChanged("LockDecimals");
+            OnPropertyChanged("EnableDecimals");
 
             // The options are rebuilt only for logic inputs; for other inputs the list keeps
             // whatever it held before.
@@ -404,14 +404,14 @@ namespace Consolidator.ViewModels.Inputs
         {
             get {
                 // An input counts as logic if its units are LOGIC or its data type is BIT. This
-                // decides the zero-decimal rule and the 0/1 default dropdown, and LockDecimals is
+                // decides the zero-decimal rule and the 0/1 default dropdown, and EnableDecimals is
                 // its inverse.
                 return (modbusIn.units.type == Consolidator.Core.Units.Type.LOGIC
                     || Data == Consolidator.Core.ModbusIn.DataType.BIT);
             }
         }
 
-        public bool LockDecimals
+        public bool EnableDecimals
         {
             get { return !IsLogic; }
         }
@@ -475,7 +475,7 @@ namespace Consolidator.ViewModels.Inputs
                             Decimals = 1;
                         break;
                 }
-                OnPropertyChanged("LockDecimals");
+                OnPropertyChanged("EnableDecimals");
                 OnPropertyChanged("IsLogic");
                 OnPropertyChanged("Data");
                 OnPropertyChanged("RegNo");
