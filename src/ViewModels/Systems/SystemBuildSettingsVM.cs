@@ -41,7 +41,6 @@ namespace Consolidator.ViewModels.Systems
         }
         public void UpdateModelNumber()
         { 
-            var st = _config.GetSystemBuild().GetModelNumber();
             // Raising this makes bindings re-read ModelNumber, which is recomputed from the
             // configuration on each read.
             base.OnPropertyChanged("ModelNumber");
